@@ -1,0 +1,35 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Sets up a putt from where the previous shot stopped, keeping the existing cup.
+/// </summary>
+public class IVNP3DSetupPuttShotState : IVSceneState
+{
+    [SerializeField] IVSceneState _initializedSceneState;
+    [Space]
+    [SerializeField] IVPlayerInfoSO _player;
+    [SerializeField] IVNearPin3DSceneManager _sceneManager;
+
+    public override IEnumerator HandleCoroutine()
+    {
+        IVGameData.CurrentPlayer = _player;
+        // isTeeShot is set true only while SetPlayer is raised, then cleared below, so listeners
+        // see tee-shot setup first.
+        IVGameData.CurrentPlayer.isTeeShot = true;
+        IVGameEvent.RaiseEvent(IVGameEventEnum.SetPlayer);        
+
+        IVGameData.CurrentPlayer.isTeeShot = false;
+        IVGameData.CurrentPlayer.isPutt = true;
+
+        IVGameData.BallStartPosition = IVGameData.CurrentPlayer.stopBallPos;
+        _sceneManager.TargetDistance = IVUtil.DistanceXZ(IVGameData.BallStartPosition, IVGameData.HolecupPosition);
+        // Every unit at or above Meter in the enum order gets the converted distance.
+        if(IVGameSettingManager.DistanceUnit >= IVEnum.DistanceUnit.Meter) _sceneManager.TargetDistance = IVUtil.YardToMeter(_sceneManager.TargetDistance);
+
+
+        _stateMachine.TransitionTo(_initializedSceneState);
+        yield break;
+    }
+}
