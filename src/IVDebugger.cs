@@ -411,10 +411,10 @@ public class IVDebugger : MonoBehaviour
             ballPos = new Vector3(IVGameData.HolecupPosition.x + deltaX, IVGameData.HolecupPosition.y, IVGameData.HolecupPosition.z + deltaZ);
 
             // The callback sets the ball height to the ground height plus 0.215.
-            maskType = IVFieldChecker.GetFieldMask(ballPos, (h) => { ballPos.y = h + 0.215f; });
+            maskType = (int)IVFieldChecker.GetFieldMask(ballPos, (h) => { ballPos.y = h + 0.215f; });
             distance = Vector3.Distance(ballPos, IVGameData.HolecupPosition);
 
-            if ((maskType == (int)EFieldMask.Fairway || maskType == (int)EFieldMask.Edge) && distance > 1.2f)
+            if ((maskType == (int)IVFieldChecker.MaskType.MT_FAIRWAY || maskType == (int)IVFieldChecker.MaskType.MT_EDGE) && distance > 1.2f)
                 break;
         }
 
@@ -504,7 +504,7 @@ public class IVDebugger : MonoBehaviour
 
             if (IVFieldChecker.IsOB(ballPos) ||
                 IVFieldChecker.IsHazard(ballPos) ||
-                IVFieldChecker.GetFieldMask(ballPos) == (int)EFieldMask.NONE)
+                IVFieldChecker.GetFieldMask(ballPos) == IVFieldChecker.MaskType.MT_NONE)
                 return;
 
             Hide();

@@ -26,7 +26,7 @@ public class IVNP3DSetupPuttShotState : IVSceneState
         IVGameData.BallStartPosition = IVGameData.CurrentPlayer.stopBallPos;
         _sceneManager.TargetDistance = IVUtil.DistanceXZ(IVGameData.BallStartPosition, IVGameData.HolecupPosition);
         // Every unit at or above Meter in the enum order gets the converted distance.
-        if(IVGameSettingManager.DistanceUnit >= IVEnum.DistanceUnit.Meter) _sceneManager.TargetDistance = IVUtil.YardToMeter(_sceneManager.TargetDistance);
+        if(IVGameSettingManager.DistanceUnit >= DistanceUnitOption.Meter) _sceneManager.TargetDistance = IVUtil.YardToMeter(_sceneManager.TargetDistance);
 
 
         _stateMachine.TransitionTo(_initializedSceneState);

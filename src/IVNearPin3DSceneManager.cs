@@ -63,6 +63,7 @@ public class IVNearPin3DSceneManager : IVSceneManager
         _player.ivShot.useShotPanelty = false;
 
         IVGameEvent.AddListener(IVGameEventEnum.SetPlayer, OnSetPlayer);
+        IVGameEvent.AddListener(IVGameEventEnum.Shot, OnShot);
         IVGameEvent.AddListener(IVGameEventEnum.BallStop, OnStopBall);
         IVGameEvent.AddListener(IVGameEventEnum.HoleIn, OnHoleIn);
         IVGameEvent.AddListener(IVGameEventEnum.Concede, OnConcede);
@@ -80,6 +81,7 @@ public class IVNearPin3DSceneManager : IVSceneManager
     {
         base.OnDestroy();
         IVGameEvent.RemoveListener(IVGameEventEnum.SetPlayer, OnSetPlayer);
+        IVGameEvent.RemoveListener(IVGameEventEnum.Shot, OnShot);
         IVGameEvent.RemoveListener(IVGameEventEnum.BallStop, OnStopBall);
         IVGameEvent.RemoveListener(IVGameEventEnum.HoleIn, OnHoleIn);
         IVGameEvent.RemoveListener(IVGameEventEnum.Concede, OnConcede);

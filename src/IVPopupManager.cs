@@ -165,7 +165,7 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
         if (irAction != IVIRInputManager.IRAction.Pressed)
             return;
 
-        if (_popupStack.Count <= 0 || _popupStack.Peek() == _waitingPopup as ICloneable)
+        if (_popupStack.Count <= 0 || _popupStack.Peek() == _waitingPopup as IClose)
             return;
 
         // Closing one frame later keeps the same back press from reaching anything the close

@@ -1,0 +1,6 @@
+public enum DifficultyLevelOption
+{
+    Easy,
+    Medium,
+    Hard,
+}

@@ -1,0 +1,5 @@
+public enum HandedOption
+{
+    Right,
+    Left,
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Keeps the metadata a crash report would carry (scene, user). No crash service runs here, so
+/// the values are only held for a report and readable through GetMetaData.
+/// </summary>
+public static class IVCrashReporter
+{
+    public enum MetaDataKey
+    {
+        Scene,
+        User_ID,
+        Nickname,
+    }
+
+    private static readonly Dictionary<MetaDataKey, string> _metaData = new Dictionary<MetaDataKey, string>();
+
+    public static void SetMetaData(MetaDataKey key, string value)
+    {
+        _metaData[key] = value;
+    }
+
+    /// <summary>
+    /// The value last set for the key, or null.
+    /// </summary>
+    public static string GetMetaData(MetaDataKey key)
+    {
+        return _metaData.TryGetValue(key, out string value) ? value : null;
+    }
+}

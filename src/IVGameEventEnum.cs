@@ -1,0 +1,36 @@
+/// <summary>
+/// Events of the game's event bus (IVGameEvent).
+/// </summary>
+public enum IVGameEventEnum
+{
+    BallStop,
+    ChangeHole,
+    ClubChanged,
+    Concede,
+    DeviceConnected,
+    DeviceDisconnected,
+    ExitGame,
+    GameEnd,
+    Hazard,
+    HoleIn,
+    HoleOut,
+    InitializedScene,
+    LoadingSceneUnloaded,
+    ModalPopupClosed,
+    ModalPopupOpend,
+    Mulligan,
+    OB,
+    ReplayDone,
+    ReplayStart,
+    SceneLoaded,
+    SetHole,
+    SetPlayer,
+    Shot,
+    ShotDone,
+    ShotReady,
+    ShotSimulated,
+    ShotUnready,
+    SwitchDataMode,
+    SwitchGraphicMode,
+    TargetRotated,
+}

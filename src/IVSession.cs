@@ -1,0 +1,20 @@
+using System;
+using SQLite;
+
+/// <summary>
+/// One practice session in the database (table IVSession).
+/// </summary>
+public class IVSession
+{
+    [PrimaryKey, AutoIncrement]
+    public int SessionID { get; set; }
+
+    public DateTime StartTime { get; set; }
+
+    public int ShotCount { get; set; }
+
+    /// <summary>
+    /// JSON of club to shot count, e.g. {"Driver":3,"Iron7":2}.
+    /// </summary>
+    public string ShotCountByClub { get; set; }
+}

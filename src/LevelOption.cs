@@ -1,0 +1,9 @@
+/// <summary>
+/// The player's skill level.
+/// </summary>
+public enum LevelOption
+{
+    Beginner,
+    Amateur,
+    Pro,
+}

@@ -1,0 +1,5 @@
+public enum OnOffOption
+{
+    Off,
+    On,
+}

@@ -1,0 +1,7 @@
+public enum TeeOption
+{
+    Kids,
+    Lady,
+    Front,
+    Back,
+}

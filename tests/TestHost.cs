@@ -1,0 +1,32 @@
+// Tests' set-up: the host doing Unity's part, run in-process (fresh engine and data folder, log captured).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestHost
+{
+    /// <summary>Lines logged since the last Start.</summary>
+    public static List<string> Log { get; } = new List<string>();
+
+    static TestHost()
+    {
+        EngineHost.Logged += Log.Add;
+    }
+
+    /// <summary>Resets the engine, starts the program at the scene and runs it for the seconds given.</summary>
+    public static List<string> Start(string scene, float seconds)
+    {
+        EngineHost.Reset();
+        var folder = Path.Combine(Path.GetTempPath(), "golf-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        EngineHost.PersistentDataPath = folder;
+        Log.Clear();
+        Program.Start(scene);
+        EngineHost.RunFor(seconds);
+        return Log;
+    }
+}
