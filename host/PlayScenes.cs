@@ -38,12 +38,12 @@ public static partial class PlayScenes
 
     static void DrivingRange3D()
     {
-        var (cam, _, _) = Base();
+        var (cam, canvas, _) = Base();
         var map = Make.Go("Map");
         // Tee at the origin, shots go toward +Z (target 0, 130, 370).
         var ground = Ground("DrivingRange3D_onemesh", map.transform, 0, ("rough", -150, -50, 150, 450), ("fairway", -40, -10, 40, 420));
         var tee = Make.Go("Tee", map.transform);
-        cam.gameObject.AddComponent<IVCameraWork3D>();
+        Flight(cam, canvas);
         var m = Machine();
         Make.Add<IVDrivingRange3DSceneManager>("IVDrivingRange3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_player", P0));
         var next = St<IVDR3DSetupNextPlayerState>(m);
@@ -57,8 +57,8 @@ public static partial class PlayScenes
     {
         var (cam, canvas, light) = Base();
         var map = Make.Go("Map");
-        // Green under the fixed ball start (94.2245, 9.368, 83.6348).
-        var ground = Ground("Putting_onemesh", map.transform, 9.368f - IVGlobalConstants.IV_BALL_RADIUS, ("fringe", 44, 33, 144, 133), ("green", 64, 53, 124, 113));
+        // An 18 m green under the fixed ball start (94.2245, 9.368, 83.6348), fringe around it.
+        var ground = Ground("Putting_onemesh", map.transform, 9.368f - IVGlobalConstants.IV_BALL_RADIUS, ("fringe", 44, 33, 144, 133), ("green", 86, 75, 104, 93));
         var cube = Cubemap();
         Cup(cam, canvas, light, ground.transform.Find("green").GetComponent<Collider>());
         var m = Machine();
@@ -78,7 +78,7 @@ public static partial class PlayScenes
         var map = Make.Go("Map");
         var cup = Cup(cam, canvas, light, null);
         var carver = Make.Add<IV3DHoleCarver>("IV3DHoleCarver", null, ("_holecupController", cup));
-        cam.gameObject.AddComponent<IVCameraWork3D>();
+        Flight(cam, canvas);
         var m = Machine();
         var mgr = Make.Add<IVNearPin3DSceneManager>("IVNearPin3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_player", P0));
         var set = St<IVNP3DSetHoleState>(m);
@@ -114,8 +114,7 @@ public static partial class PlayScenes
         IVSceneState setup, init, replay;
         if (is3D)
         {
-            cam.gameObject.AddComponent<IVCameraWork3D>();
-            Make.Add<IVCameraWork3DController>("IVCameraWork3DController", canvas.transform, ("_modeText", Make.Text("CameraModeText", canvas.transform)));
+            Flight(cam, canvas);
             Make.Add<IVGame3DSceneManager>("IVGame3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_playerController", pc), ("_holeAssetController", hole));
             setup = St<IVGame3DSetupNextHoleState>(m, ("_playerController", pc), ("_holeAsset3DController", hole));
             init = St<IVGame3DInitializeSceneState>(m, ("_shotCam", cam), ("_holeAsset3DController", hole));
@@ -181,6 +180,13 @@ public static partial class PlayScenes
             Make.Plane(p.n, root.transform, p.x0, p.z0, p.x1, p.z1, y, p.n == "green" ? "Green" : "Onemesh");
         }
         return root;
+    }
+
+    /// <summary>3D scenes: the flight camera work on the shot camera, and its mode switch.</summary>
+    static void Flight(Camera cam, Canvas canvas)
+    {
+        cam.gameObject.AddComponent<IVCameraWork3D>();
+        Make.Add<IVCameraWork3DController>("IVCameraWork3DController", canvas.transform, ("_modeText", Make.Text("CameraModeText", canvas.transform)));
     }
 
     static IVCubemapController Cubemap()

@@ -25,6 +25,8 @@ public static class TestHost
         Directory.CreateDirectory(folder);
         EngineHost.PersistentDataPath = folder;
         Log.Clear();
+        IVGameSettingManager.ResetGameSetting();
+        VELSALIO.Web.Api.ResetForTests();
         Program.Start(scene);
         EngineHost.RunFor(seconds);
         return Log;
