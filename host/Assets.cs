@@ -231,11 +231,11 @@ public static class Assets
     #region Popups
     private static void RegisterPopups()
     {
-        var error = Make.Go("IVErrorPopup");
+        var error = Make.Go("IVErrorPopup", null, false); // popups are shown (activated) by Show
         var t = error.transform;
         Make.Add<IVErrorPopup>(error, ("_messageText", Make.Text("MessageText", t)), ("_retryButton", Make.Button("RetryButton", t)), ("_quitButton", Make.Button("QuitButton", t)));
         EngineHost.RegisterResource("Popup/IVErrorPopup", error);
-        var waiting = Make.Go("IVWaitingPopup");
+        var waiting = Make.Go("IVWaitingPopup", null, false);
         waiting.AddComponent<IVBasePopup<bool>>();
         EngineHost.RegisterResource("Popup/IVWaitingPopup", waiting);
     }

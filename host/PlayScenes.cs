@@ -247,8 +247,9 @@ public static partial class PlayScenes
         foreach (var f in typeof(IVDebugger).GetFields())
         {
             var type = f.FieldType;
+            System.Enum.TryParse(f.Name, true, out ShotDataEnum e); // slider range = the value's valid range
             object v = type == typeof(ShotDataInput)
-                ? new ShotDataInput { slider = Make.Add<UnityEngine.UI.Slider>(f.Name + "Slider", t), input = Make.Add<TMPro.TMP_InputField>(f.Name + "Input", t), isUnvalid = Make.Image(f.Name + "Invalid", t) }
+                ? new ShotDataInput { slider = Make.Add<UnityEngine.UI.Slider>(f.Name + "Slider", t, ("m_MinValue", IVShotData.GetMin(e)), ("m_MaxValue", IVShotData.GetMax(e))), input = Make.Add<TMPro.TMP_InputField>(f.Name + "Input", t), isUnvalid = Make.Image(f.Name + "Invalid", t) }
                 : type == typeof(TMPro.TMP_Text) ? Make.Text(f.Name, t)
                 : type == typeof(GameObject[]) ? new GameObject[0]
                 : typeof(Component).IsAssignableFrom(type) && type != typeof(IVShotGenerator) ? Make.Go(f.Name, t).AddComponent(type)
@@ -258,6 +259,9 @@ public static partial class PlayScenes
                 f.SetValue(d, v);
             }
         }
+        var fps = Make.Go("IVDebugFrameSetter", t); // frame-rate setter on the panel
+        Make.Add<IVDebugFrameSetter>(fps, ("_frameSetting", Make.Add<SlideInputField>(fps, ("_slider", Make.Add<UnityEngine.UI.Slider>("FrameSlider", fps.transform, ("m_MinValue", -1f), ("m_MaxValue", 240f))),
+            ("_inputField", Make.Add<TMPro.TMP_InputField>("FrameInput", fps.transform)))));
         // IVShotLogger beside the panel (GenerateShotLogs finds it).
         var logger = typeof(IVDebugger).Assembly.GetType("IVShotLogger");
         if (logger != null)
@@ -310,6 +314,7 @@ public static partial class PlayScenes
         var mesh = new Mesh { vertices = v, uv = new Vector2[2 * n], triangles = tris.ToArray() };
         mesh.name = name;
         var go = Make.Go(name, parent);
+        go.transform.localPosition = Vector3.zero; // at the cup root, which waits at y -100
         go.AddComponent<MeshFilter>().sharedMesh = mesh;
         go.AddComponent<MeshRenderer>().sharedMaterial = Mat(name);
         go.AddComponent<MeshCollider>().sharedMesh = mesh;
@@ -337,8 +342,10 @@ public static partial class PlayScenes
     static void WinnerFrame(Canvas canvas)
     {
         var w = Make.Go("IVWinnerFrame", canvas.transform, false);
+        var atlas = new UnityEngine.U2D.SpriteAtlas(); // profile emoji sprites "emoji_1".."emoji_4"
+        atlas.Add(Enumerable.Range(1, 4).Select(i => Sprite("emoji_" + i)).ToArray());
         Make.Add<IVWinnerFrame>(w, ("ProfileImage", Make.Image("ProfileImage", w.transform)), ("ProfileColorCircle", Make.Image("ProfileColorCircle", w.transform)),
             ("PlayerNameText", Make.Text("PlayerNameText", w.transform)), ("ScoreText", Make.Text("WinnerScoreText", w.transform)),
-            ("_profileAtalas", new UnityEngine.U2D.SpriteAtlas()));
+            ("_profileAtalas", atlas));
     }
 }

@@ -120,11 +120,12 @@ public static class Program
         throw new ArgumentException("no type in " + path);
     }
 
-    /// <summary>The first active component of the type, for members that are not static.</summary>
+    /// <summary>The first active component of the type, else an inactive one (a button may call a hidden panel), for members that are not static.</summary>
     private static object Target(Type type)
     {
         return typeof(Component).IsAssignableFrom(type)
             ? UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType)
+                ?? typeof(UnityEngine.Object).GetMethod("FindObjectOfType", new[] { typeof(bool) }).MakeGenericMethod(type).Invoke(null, new object[] { true })
             : null;
     }
 

@@ -27,13 +27,18 @@ public static class Scenes
         EngineHost.RegisterScene("Multi", () => { });
         EngineHost.RegisterScene("MinimapCapture", () =>
         {
+            InDataFolder();
             Make.Add<Light>("UniStorm Sun", null);
             Make.Add<Light>("Land Light", null);
             RenderSettings.skybox = new Material(Shader.Find("Skybox/Cubemap")) { name = "Skybox" };
             Cam("Main Camera", true).gameObject.AddComponent<IVMinimapCapture>();
         });
-        EngineHost.RegisterScene("MinimapNPCapture", () => Cam("Main Camera", true).gameObject.AddComponent<IVMinimapNPCapture>());
+        EngineHost.RegisterScene("MinimapNPCapture", () => { InDataFolder(); Cam("Main Camera", true).gameObject.AddComponent<IVMinimapNPCapture>(); });
     }
+
+    /// <summary>The capture tools save to "D:/MinimapCapture", a Windows drive folder; off Windows that path
+    /// is relative, so it is kept under the data folder.</summary>
+    private static void InDataFolder() => System.IO.Directory.SetCurrentDirectory(Application.persistentDataPath);
 
     private static Camera Cam(string name, bool orthographic = false)
     {
@@ -55,7 +60,10 @@ public static class Scenes
             ("_configManager", Make.Add<IVConfigManager>("IVConfigManager", null)));
         Make.Add<IVGameSaveManager>("IVGameSaveManager", null, ("_playerInfos", Players));
         Make.Add<IVUserManager>("IVUserManager", null, ("_playerInfo", Players[0]));
+        Make.Add<IVUserActivityManager>("IVUserActivityManager", null);
         Make.Add<IVDebugManager>("IVDebugManager", null);
+        Make.Add<IVScreenManager>("IVScreenManager", null);
+        Make.Add<IVPopupManager>("IVPopupManager", null); // from Intro, so Back is hooked once Main is reached
     }
 
     /// <summary>Main: the menu's frame (its content is not in the scripts) and the version texts.</summary>

@@ -21,6 +21,13 @@ public static class TestHost
     public static List<string> Start(string scene, float seconds)
     {
         EngineHost.Reset();
+        // A quit in an earlier test leaves each singleton's Quitting set (Instance null): a restart clears it.
+        foreach (var t in typeof(IVIntro).Assembly.GetTypes())
+            if (t.BaseType?.IsGenericType == true && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>))
+                t.BaseType.GetProperty("Quitting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+        // A fresh process has no listeners left on the game's static event buses.
+        foreach (var (type, name) in new[] { (typeof(IVGameEvent), "_events"), (typeof(IVGameSettingManager), "_listeners") })
+            ((System.Collections.IDictionary)type.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
         var folder = Path.Combine(Path.GetTempPath(), "golf-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         EngineHost.PersistentDataPath = folder;

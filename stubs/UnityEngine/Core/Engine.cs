@@ -306,6 +306,7 @@ internal static class Engine
     internal static void Reset()
     {
         DestroyAll();
+        DestroyAll(); // objects made by OnDestroy handlers (a singleton looked up again)
         objects.Clear(); behaviours.Clear(); sortedDirty = true; buildPending.Clear(); startPending.Clear();
         destroyQueue.Clear(); scriptables.Clear();
         addrPending.Clear(); addrCounts.Clear();
