@@ -7,7 +7,7 @@ using Xunit;
 
 public class UIControlTests
 {
-    static GameObject Main()
+    static GameObject MainMenu()
     {
         TestHost.Start("Intro", 30);
         return GameObject.Find("MainCanvas");
@@ -16,7 +16,7 @@ public class UIControlTests
     [Fact]
     public void ParticlePoolReusesAndGrows()
     {
-        Main();
+        MainMenu();
         var prefab = EngineHost.CreateAsset(() => new GameObject("Spark"));
         var main = prefab.AddComponent<ParticleSystem>().main;
         main.duration = 1; // back in the pool after 1.5 s
@@ -45,7 +45,7 @@ public class UIControlTests
     [Fact]
     public void CanvasGroupAnimSelectDeselect()
     {
-        var canvas = Main().transform;
+        var canvas = MainMenu().transform;
         CanvasGroup group = null;
         IVCanvasGroupAnim a = null;
         EngineHost.Build(() => a = Make.Add<IVCanvasGroupAnim>("A", canvas, ("_canvasGroup", new[] { group = Make.Add<CanvasGroup>("G", canvas) })));
@@ -61,7 +61,7 @@ public class UIControlTests
     [Fact]
     public void ScrollGlidesToSelectedItem()
     {
-        var canvas = Main().transform;
+        var canvas = MainMenu().transform;
         RectTransform content = null;
         IVScrollViewItem[] items = null;
         EngineHost.Build(() =>
@@ -84,7 +84,7 @@ public class UIControlTests
     [Fact]
     public void RadioTogglesKeepOneOn()
     {
-        var canvas = Main().transform;
+        var canvas = MainMenu().transform;
         var group = Make.Add<ToggleGroup>("Group", canvas);
         IVSelectOptionRadioToggle R(string n) => Make.Add<IVSelectOptionRadioToggle>(n, canvas,
             ("_title", Make.Text(n + "Title", canvas).gameObject.AddComponent<IVLocalizedText>()), ("_toggle", Make.Add<Toggle>(n + "Toggle", canvas)));
@@ -114,7 +114,7 @@ public class UIControlTests
     [Fact]
     public void ScreenChangeToldOnce()
     {
-        Main();
+        MainMenu();
         int told = 0;
         IVScreenManager.AddListener(() => told++);
         EngineHost.SetScreen(2560, 1440);

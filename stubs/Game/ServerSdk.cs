@@ -1,5 +1,5 @@
-// Stand-in for the account / billing server's client SDK (namespaces VELSALIO.Model and .Web, as
-// the game imports them), written from the callers. No server: each Api call answers through its
+// Stand-in for the account / billing server's client SDK (the two namespaces the game imports for it,
+// written from the callers). No server: each Api call answers through its
 // callback (at once; UseCredit two frames later) and is kept in a list tests can read. Billing answers unpaid.
 using System;
 using System.Collections.Generic;

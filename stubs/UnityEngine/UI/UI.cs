@@ -64,7 +64,7 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.m_AllowSwitchOff))
+            if (m_Group != null && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn()))
             {
                 m_IsOn = true;
                 m_Group.NotifyToggleOn(this, sendCallback);
@@ -77,11 +77,9 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { if (Usable) isOn = !isOn; }
     }
 
-    // Keeps at most one registered (active) Toggle on; with allowSwitchOff false one stays on.
+    // Keeps one registered (active) Toggle on.
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] internal bool m_AllowSwitchOff;
-
         // Runtime state: a copy made by Instantiate starts with its own empty list.
         List<Toggle> _toggles;
         int _listOwnerId;
@@ -106,11 +104,11 @@ namespace UnityEngine.UI
 
         internal bool AnyTogglesOn() => Toggles.Exists(t => t.isOn);
 
-        // Without allowSwitchOff one toggle must be on: the first is turned on if none is.
+        // One toggle must be on: the first is turned on if none is.
         protected virtual void Start()
         {
             var list = Toggles;
-            if (!m_AllowSwitchOff && !AnyTogglesOn() && list.Count != 0)
+            if (!AnyTogglesOn() && list.Count != 0)
             {
                 list[0].isOn = true;
                 NotifyToggleOn(list[0], true);
