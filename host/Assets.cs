@@ -143,7 +143,7 @@ public static class Assets
         Quad("fairway", t, -20, 40, 20, length - 15, "Onemesh");
         Quad("water", t, 60, 40, 90, Math.Max(60, length - 40), "Onemesh");
         Quad("fringe", t, -15, length - 15, 15, length + 15, "Onemesh");
-        Quad("green", t, -12, length - 12, 12, length + 12, "Green", 12);
+        Quad("green", t, -9, length - 9, 9, length + 9, "Green", 12); // under 10 m: the debug G key finds fringe near any cup
         return ground;
     }
 
@@ -180,7 +180,7 @@ public static class Assets
         var course = Make.Go("Course", root.transform);
         var t = course.transform;
         string prefix = $"hole{hole:00}_";
-        Quad(prefix + "green", t, -12, length - 12, 12, length + 12, null, 12);
+        Quad(prefix + "green", t, -9, length - 9, 9, length + 9, null, 12);
         Quad(prefix + "greenfringe", t, -15, length - 15, 15, length + 15);
         Quad(prefix + "fairway", t, -20, 40, 20, length - 15);
         Quad(prefix + "semirough", t, -60, -20, 60, length + 40);

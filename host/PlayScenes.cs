@@ -229,7 +229,7 @@ public static partial class PlayScenes
         var sd = Make.Go("IVShotDoneUI", canvas);
         Make.Add<IVShotDoneUI>(sd, ("_socreText", Make.Text("ScoreText", sd.transform)), ("_backgroundImage", Make.Image("ScoreBackground", sd.transform)),
             ("_backgrounds", new[] { Sprite("bg_par"), Sprite("bg_birdie"), Sprite("bg_eagle"), Sprite("bg_over") }),
-            ("_concede_text", Make.Text("ConcedeText", sd.transform)), ("_obText", Make.Text("OBText", sd.transform)), ("_hazardText", Make.Text("HazardText", sd.transform)));
+            ("_concede_text", Make.Text("ConcedeText", sd.transform, "CONCEDE")), ("_obText", Make.Text("OBText", sd.transform, "OB")), ("_hazardText", Make.Text("HazardText", sd.transform, "HAZARD")));
 
         var rb = Make.Go("IVRotateButton", canvas);
         var rt = rb.AddComponent<RectTransform>();

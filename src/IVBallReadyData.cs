@@ -2,14 +2,14 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Ball status and ball position (sensor coordinates) as the device last reported them.
+/// Ball status as the device last reported it; listeners hear each report with the ball position
+/// (sensor coordinates).
 /// </summary>
 public class IVBallReadyData
 {
     private UnityAction<IVBallReadyStatus, Vector3> _onValueChanged;
 
     public IVBallReadyStatus Status { get; private set; } = IVBallReadyStatus.NoFound;
-    public Vector3 Position { get; private set; }
 
     public void AddListener(UnityAction<IVBallReadyStatus, Vector3> listener)
     {
@@ -22,13 +22,12 @@ public class IVBallReadyData
     }
 
     /// <summary>
-    /// Sets status and position and notifies the listeners, also when nothing changed, since each
-    /// report of the device counts.
+    /// Sets the status and notifies the listeners with status and position, also when nothing
+    /// changed, since each report of the device counts.
     /// </summary>
     public void Set(IVBallReadyStatus status, Vector3 position)
     {
         Status = status;
-        Position = position;
         _onValueChanged?.Invoke(status, position);
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Keeps the metadata a crash report would carry (scene, user). No crash service runs here, so
-/// the values are only held for a report and readable through GetMetaData.
+/// the values are only held for a report.
 /// </summary>
 public static class IVCrashReporter
 {
@@ -18,13 +18,5 @@ public static class IVCrashReporter
     public static void SetMetaData(MetaDataKey key, string value)
     {
         _metaData[key] = value;
-    }
-
-    /// <summary>
-    /// The value last set for the key, or null.
-    /// </summary>
-    public static string GetMetaData(MetaDataKey key)
-    {
-        return _metaData.TryGetValue(key, out string value) ? value : null;
     }
 }

@@ -6,6 +6,5 @@ public enum IVErrorWork
     SpendCredit,
     Download,
     LoadAsset,
-    Network,
     Compatibility,
 }

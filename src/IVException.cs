@@ -6,17 +6,10 @@ using VELSALIO.Model;
 /// </summary>
 public class IVException : Exception
 {
-    #region Fields
-    public ErrorType ErrorType { get; }
-    public IVErrorWork ErrorWork { get; }
-    #endregion
-
     #region Public Methods
     public IVException(ErrorType errorType, IVErrorWork errorWork, Exception innerException)
         : base(MakeMessage(errorType, errorWork, innerException), innerException)
     {
-        ErrorType = errorType;
-        ErrorWork = errorWork;
     }
     #endregion
 

@@ -9,9 +9,10 @@ public static class IVGraphicQualitySetter
     public const int MAX_3D_HEIGHT = 1080;
 
     /// <summary>
-    /// The screen's own size, kept before any 3D cap.
+    /// The screen's own size, kept before any 3D cap (the size change the cap makes is not taken for it).
     /// </summary>
-    public static Vector2Int ORIGINAL_RESOLUTION;
+    public static Vector2Int ORIGINAL_RESOLUTION { get => _original; set { if (value == _capped) _capped = default; else _original = value; } }
+    static Vector2Int _original, _capped;
 
     /// <summary>
     /// Renders at the original size scaled down, aspect kept, to fit 1920x1080 at most.
@@ -25,6 +26,7 @@ public static class IVGraphicQualitySetter
         width = Mathf.RoundToInt(width * scale);
         height = Mathf.RoundToInt(height * scale);
 
+        if (width != Screen.width || height != Screen.height) _capped = new Vector2Int(width, height);
         Screen.SetResolution(width, height, true);
         Debug.Log($"3D resolution: {width}x{height}");
     }

@@ -1,6 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
-using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -16,11 +14,6 @@ public class IVNotificationManager : SingletonMonoBehaviour<IVNotificationManage
     /// True once the notice request has been answered, with notices or with an error.
     /// </summary>
     public bool requestFinished { get; private set; }
-
-    /// <summary>
-    /// The notices of the last answer.
-    /// </summary>
-    public List<string> Notices { get; private set; } = new List<string>();
     #endregion
 
     #region Unity Methods
@@ -38,10 +31,8 @@ public class IVNotificationManager : SingletonMonoBehaviour<IVNotificationManage
 
         // A failed request opens the error popup (retry restarts the intro) and still counts as
         // answered, so start-up does not hang on notices.
-        yield return StartCoroutine(IVAddressableManager.Instance.LoadAssetAsync<TextAsset>(NOTICE_KEY, true, asset =>
-        {
-            Notices = JsonConvert.DeserializeObject<List<string>>(asset.text) ?? new List<string>();
-        }, new IVRetryCallback(() => IVSceneController.Instance.Restart(), IVRetryCallback.QuitType.Quit)));
+        yield return StartCoroutine(IVAddressableManager.Instance.LoadAssetAsync<TextAsset>(NOTICE_KEY, true, null,
+            new IVRetryCallback(() => IVSceneController.Instance.Restart(), IVRetryCallback.QuitType.Quit)));
 
         requestFinished = true;
     }

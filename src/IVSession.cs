@@ -1,4 +1,3 @@
-using System;
 using SQLite;
 
 /// <summary>
@@ -8,10 +7,6 @@ public class IVSession
 {
     [PrimaryKey, AutoIncrement]
     public int SessionID { get; set; }
-
-    public DateTime StartTime { get; set; }
-
-    public int ShotCount { get; set; }
 
     /// <summary>
     /// JSON of club to shot count, e.g. {"Driver":3,"Iron7":2}.

@@ -1,4 +1,3 @@
-using System;
 using SQLite;
 
 /// <summary>
@@ -6,15 +5,10 @@ using SQLite;
 /// </summary>
 public class IVShotLog
 {
-    [PrimaryKey, AutoIncrement]
-    public int ShotLogID { get; set; }
-
     [Indexed]
     public int SessionID { get; set; }
 
     public IVClubTypeEnum ClubType { get; set; }
-
-    public DateTime ShotTime { get; set; }
 
     /// <summary>
     /// Ball speed, m/s.

@@ -24,7 +24,7 @@ public class IVShotLogger : MonoBehaviour
         var clubs = (IVClubTypeEnum[])Enum.GetValues(typeof(IVClubTypeEnum));
         var shotCountByClub = new Dictionary<IVClubTypeEnum, int>();
 
-        var session = new IVSession { StartTime = DateTime.Now };
+        var session = new IVSession();
         database.Insert(session);
 
         for (int i = 0; i < _testShotCount; i++)
@@ -34,7 +34,6 @@ public class IVShotLogger : MonoBehaviour
             {
                 SessionID = session.SessionID,
                 ClubType = club,
-                ShotTime = DateTime.Now,
                 Speed = RandomValue(ShotDataEnum.Speed),
                 Angle = RandomValue(ShotDataEnum.Angle),
                 Direction = RandomValue(ShotDataEnum.Direction),
@@ -46,7 +45,6 @@ public class IVShotLogger : MonoBehaviour
             shotCountByClub[club] = count + 1;
         }
 
-        session.ShotCount = _testShotCount;
         session.ShotCountByClub = JsonConvert.SerializeObject(shotCountByClub);
         database.Update(session);
     }

@@ -2,13 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's notice sounds: the clip "Sounds/<name>" from Resources through one audio
-/// source kept across scenes. The last name played is kept; a missing clip is only logged.
+/// source kept across scenes. Each name played is logged ("Sound: <name>"); a missing clip is only
+/// logged.
 /// </summary>
 public static class IVSoundManager
 {
     private static AudioSource _audioSource;
-
-    public static string LastPlayed { get; private set; }
 
     #region Public Methods
     public static void PlayHoleIn() => Play("HoleIn");
@@ -30,7 +29,6 @@ public static class IVSoundManager
     #region Private Methods
     private static void Play(string clipName)
     {
-        LastPlayed = clipName;
         Debug.Log($"Sound: {clipName}");
 
         var clip = Resources.Load<AudioClip>($"Sounds/{clipName}");

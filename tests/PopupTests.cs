@@ -9,7 +9,7 @@ public class PopupTests
     static int retried;
     static IVPopupManager M => IVPopupManager.Instance;
     static void Click(string name) => GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
-    static void Error() => IVErrorManager.Instance.RaiseError(new IVException(default, IVErrorWork.Network, null),
+    static void Error() => IVErrorManager.Instance.RaiseError(new IVException(default, IVErrorWork.Download, null),
         new IVRetryCallback(() => retried++, IVRetryCallback.QuitType.GoToMain));
     static void Back() { EngineHost.PressKeys(KeyCode.Escape); EngineHost.RunFrames(3); }
 

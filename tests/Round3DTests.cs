@@ -20,7 +20,7 @@ public class Round3DTests
         TestHost.Start("Intro", 30);
         S.GM_Course = S.GM_Front9Hole = S.GM_Back9Hole = 2;
         IVSceneController.CheckGameMode();
-        Random.InitState(7);
+        Random.InitState(3);
         IVSceneController.ChangeSceneTo(IVSceneEnum.GAME3D_SCENE);
         EngineHost.RunFor(30);
 

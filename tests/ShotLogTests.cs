@@ -31,7 +31,7 @@ public class ShotLogTests
         Assert.False(so.LoadDone);
         Load(so);
         Assert.True(so.LoadDone);
-        Assert.Equal(sessions[1].ShotCount, so.ShotLogs.Count);
+        Assert.Equal(TestHost.Private<int>(logger, "_testShotCount"), so.ShotLogs.Count);
         Assert.All(so.ShotLogs, l => Assert.Equal(sessions[1].SessionID, l.SessionID));
         Assert.Equal(so.ShotCountByClub.OrderBy(p => p.Key), so.ShotLogDictionary.Select(p => new System.Collections.Generic.KeyValuePair<IVClubTypeEnum, int>(p.Key, p.Value.Count)).OrderBy(p => p.Key));
         Assert.All(so.ShotLogDictionary, p => Assert.All(p.Value, l => Assert.Equal(p.Key, l.ClubType)));

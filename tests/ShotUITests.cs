@@ -26,6 +26,9 @@ public class ShotUITests
 
     static string Text(string name) => GameObject.Find(name).GetComponent<TMP_Text>().text;
 
+    /// <summary>The clip IVSoundManager played last, from its log line.</summary>
+    static string LastSound() => TestHost.Log.LastOrDefault(l => l.StartsWith("Sound: "))?.Substring("Sound: ".Length);
+
     [Fact]
     public void ReadyZoneEvents()
     {
@@ -37,7 +40,7 @@ public class ShotUITests
         Assert.Equal(new Vector2(150, -60), GameObject.Find("BallIcon").GetComponent<RectTransform>().anchoredPosition);
         dev.SetBallStatus(IVBallReadyStatus.BallReady, 0, 0, 0);
         dev.SetBallStatus(IVBallReadyStatus.BallReady, 0, 0, 0);
-        Assert.Equal((1, 0, "ShotReady"), (ready, unready, IVSoundManager.LastPlayed));
+        Assert.Equal((1, 0, "ShotReady"), (ready, unready, LastSound()));
         dev.SetBallStatus(IVBallReadyStatus.NoFound, 0, 0, 0);
         dev.SetBallStatus(IVBallReadyStatus.BallReady, 0, 0, 0);
         EngineHost.RunFor(2.1f);
@@ -50,7 +53,7 @@ public class ShotUITests
         EngineHost.RunFor(15);
         IVGameData.CurrentPlayer.currentClub = IVClubInfoManager.Instance.ClubInfos.First(c => c.isSwingStick);
         dev.SetBallStatus(IVBallReadyStatus.BallReady, 0, 0, 0);
-        Assert.Equal((2, "StickBallReady"), (ready, IVSoundManager.LastPlayed));
+        Assert.Equal((2, "StickBallReady"), (ready, LastSound()));
         Assert.NotNull(GameObject.Find("Stick"));
         dev.SetBallStatus(IVBallReadyStatus.StickReady, 0, 0, 0);
         Assert.Equal(3, ready);
@@ -66,7 +69,7 @@ public class ShotUITests
             IVGameData.CurrentPlayer.score = score;
             IVGameEvent.RaiseEvent(IVGameEventEnum.HoleOut);
             Assert.Equal(notice, Text("ScoreText"));
-            Assert.Equal("Score_" + notice.Replace(' ', '_'), IVSoundManager.LastPlayed);
+            Assert.Equal("Score_" + notice.Replace(' ', '_'), LastSound());
             Assert.Equal(bg, GameObject.Find("ScoreBackground").GetComponent<Image>().sprite.name);
         }
         EngineHost.RunFor(3.1f);

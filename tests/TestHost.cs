@@ -38,4 +38,20 @@ public static class TestHost
         EngineHost.RunFor(seconds);
         return Log;
     }
+
+    /// <summary>Reads a field or property of any visibility: of the object, or static of the type when target is a Type.</summary>
+    public static T Private<T>(object target, string name)
+    {
+        const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic |
+            System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+        var instance = target is Type ? null : target;
+        for (var type = target as Type ?? target.GetType(); type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, all);
+            if (field != null) return (T)field.GetValue(instance);
+            var property = type.GetProperty(name, all);
+            if (property != null) return (T)property.GetValue(instance);
+        }
+        throw new MissingMemberException(target.ToString(), name);
+    }
 }

@@ -123,4 +123,15 @@ public class UIControlTests
         EngineHost.RunFrames(3);
         Assert.Equal((1, new Vector2Int(2560, 1440)), (told, IVGraphicQualitySetter.ORIGINAL_RESOLUTION));
     }
+
+    [Fact]
+    public void Screen3DCapKeepsOriginal()
+    {
+        TestHost.Start("Intro", 30);
+        IVSceneController.ChangeSceneTo(IVSceneEnum.DRIVINGRANGES3D_SCENE);
+        EngineHost.RunFor(20);
+        EngineHost.SetScreen(2560, 1440);
+        EngineHost.RunFrames(4);
+        Assert.Equal((1920, new Vector2Int(2560, 1440)), (Screen.width, IVGraphicQualitySetter.ORIGINAL_RESOLUTION));
+    }
 }

@@ -20,7 +20,8 @@ public class UserTests
         Assert.Equal(2, users.Level);
         Assert.Equal(GreenSpeedOption.Fast, IVGameSettingManager.GreenSpeed);
         Assert.Equal((50, 7, "-"), (users.CreditBalance, users.PointBalance, users.Rank));
-        Assert.Equal("Ali", IVCrashReporter.GetMetaData(IVCrashReporter.MetaDataKey.Nickname));
+        Assert.Equal("Ali", TestHost.Private<System.Collections.Generic.Dictionary<IVCrashReporter.MetaDataKey, string>>(
+            typeof(IVCrashReporter), "_metaData")[IVCrashReporter.MetaDataKey.Nickname]);
         int notified = 0;
         IVUserManager.AddListener(() => notified++);
         users.Nickname = "Carl";

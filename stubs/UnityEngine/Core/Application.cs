@@ -49,7 +49,10 @@ public static class Screen
     public static Resolution currentResolution => default;
     public static int sleepTimeout { get; set; } = -2;
     public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-    public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
+    internal static (int w, int h)? pending;
+    // As in Unity, the switch happens when the current frame is finished.
+    public static void SetResolution(int width, int height, bool fullscreen) { pending = (width, height); }
+    internal static void ApplyPending() { if (pending is (int, int) p) (w, h, pending) = (p.w, p.h, null); }
 }
 
 public class Display

@@ -200,6 +200,7 @@ internal static class Engine
             ProcessDestroys();
             SceneManager.RunPending();
             ProcessDestroys();
+            Screen.ApplyPending();
         }
         finally { inFrame = false; }
     }

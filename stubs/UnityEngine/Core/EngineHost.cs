@@ -74,5 +74,5 @@ public static class EngineHost
     public static void SetMouse(Vector3 position) => Input.mouse = position;
     public static void MouseDown(int button) => Input.mouseQueued.Add(button);
     public static void Wheel(float delta) => Input.wheelQueued += delta;
-    public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; }
+    public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; Screen.pending = null; }
 }
