@@ -81,14 +81,8 @@ public class IVCubemapController : MonoBehaviour
     /// </summary>
     public static IEnumerator LoadRemoteTexture(string url, Action<Texture2D> onLoaded)
     {
-        bool done = false;
         HTTPResponse response = null;
-        new HTTPRequest(new Uri(url), (request, resp) =>
-        {
-            response = resp;
-            done = true;
-        }).Send();
-        yield return new WaitUntil(() => done);
+        yield return Request(url, resp => response = resp);
 
         if (response == null || !response.IsSuccess)
         {
@@ -98,6 +92,21 @@ public class IVCubemapController : MonoBehaviour
         }
 
         onLoaded(DecodePngTexture(response.Data, url));
+    }
+
+    /// <summary>
+    /// Sends a GET to a map CDN address and waits for the answer; onResponse gets null when
+    /// nothing answered.
+    /// </summary>
+    public static IEnumerator Request(string url, Action<HTTPResponse> onResponse)
+    {
+        bool done = false;
+        new HTTPRequest(new Uri(url), (request, resp) =>
+        {
+            onResponse(resp);
+            done = true;
+        }).Send();
+        yield return new WaitUntil(() => done);
     }
 
     /// <summary>

@@ -55,14 +55,8 @@ namespace Anaglyph.iVolf
 
             while (true)
             {
-                bool done = false;
                 HTTPResponse response = null;
-                new HTTPRequest(new Uri(url), (request, resp) =>
-                {
-                    response = resp;
-                    done = true;
-                }).Send();
-                yield return new WaitUntil(() => done);
+                yield return IVCubemapController.Request(url, resp => response = resp);
 
                 if (response != null && response.IsSuccess)
                 {
