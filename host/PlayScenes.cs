@@ -44,6 +44,7 @@ public static partial class PlayScenes
         var ground = Ground("DrivingRange3D_onemesh", map.transform, 0, ("rough", -150, -50, 150, 450), ("fairway", -40, -10, 40, 420));
         var tee = Make.Go("Tee", map.transform);
         Flight(cam, canvas);
+        BoundParticle();
         var m = Machine();
         Make.Add<IVDrivingRange3DSceneManager>("IVDrivingRange3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_player", P0));
         var next = St<IVDR3DSetupNextPlayerState>(m);
@@ -79,6 +80,7 @@ public static partial class PlayScenes
         var cup = Cup(cam, canvas, light, null);
         var carver = Make.Add<IV3DHoleCarver>("IV3DHoleCarver", null, ("_holecupController", cup));
         Flight(cam, canvas);
+        BoundParticle();
         var m = Machine();
         var mgr = Make.Add<IVNearPin3DSceneManager>("IVNearPin3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_player", P0));
         var set = St<IVNP3DSetHoleState>(m);
@@ -115,6 +117,7 @@ public static partial class PlayScenes
         if (is3D)
         {
             Flight(cam, canvas);
+            BoundParticle();
             Make.Add<IVGame3DSceneManager>("IVGame3DSceneManager", null, ("_stateMachine", m), ("_shotCam", cam), ("_playerController", pc), ("_holeAssetController", hole));
             setup = St<IVGame3DSetupNextHoleState>(m, ("_playerController", pc), ("_holeAsset3DController", hole));
             init = St<IVGame3DInitializeSceneState>(m, ("_shotCam", cam), ("_holeAsset3DController", hole));
@@ -187,6 +190,13 @@ public static partial class PlayScenes
     {
         cam.gameObject.AddComponent<IVCameraWork3D>();
         Make.Add<IVCameraWork3DController>("IVCameraWork3DController", canvas.transform, ("_modeText", Make.Text("CameraModeText", canvas.transform)));
+    }
+
+    /// <summary>3D scenes: the ball-bounce effect (a placeholder: a duration and a start lifetime, nothing drawn) and the pool that plays it.</summary>
+    static void BoundParticle()
+    {
+        Make.Add<ParticleSystem>("BoundParticle", null, ("m_Duration", 1f), ("m_StartLifetime", (ParticleSystem.MinMaxCurve)0.5f));
+        Make.Add<IVParticleSystemManager>("IVParticleSystemManager", null);
     }
 
     static IVCubemapController Cubemap()

@@ -66,16 +66,59 @@ public static class Scenes
         Make.Add<IVPopupManager>("IVPopupManager", null); // from Intro, so Back is hooked once Main is reached
     }
 
-    /// <summary>Main: the menu's frame (its content is not in the scripts) and the version texts.</summary>
+    /// <summary>Main: the menu's frame with a panel of the menu's controls (the menu's screens are not in the scripts) and the version texts.</summary>
     private static void MainMenu()
     {
         Cam("Main Camera");
         Make.Add<EventSystem>("EventSystem", null);
         var canvas = Make.Add<Canvas>("MainCanvas", null).transform;
         canvas.gameObject.AddComponent<IVMainCanvas>();
+        MenuPanel(canvas);
         Make.Add<Canvas>("ModalWindow", null).gameObject.AddComponent<IVModalWindow>();
         Make.Add<IVVersionUI>("VersionUI", canvas, ("_mmi", Make.Text("MMIVersion", canvas)), ("_lm", Make.Text("LMVersion", canvas)),
             ("_os", Make.Text("OSVersion", canvas)), ("_App", Make.Text("AppVersion", canvas)));
+    }
+
+    /// <summary>Main's menu panel: a list of buttons, each with one hover/select animation named as it, two option
+    /// toggles and two contents items. The screens that act on a choice are not in the scripts: the chosen option is logged.</summary>
+    private static void MenuPanel(Transform canvas)
+    {
+        var panel = Make.Go("MenuPanel", canvas);
+        panel.AddComponent<IVActiveTracker>();
+        var list = Make.Go("MenuList", panel.transform);
+        list.AddComponent<RectTransform>().sizeDelta = new Vector2(100, 300); // three items in view
+        list.AddComponent<IVMouseScrollHelper>();
+        var content = Make.Go("Content", list.transform).AddComponent<RectTransform>();
+        Make.Add<IVScrollRectHelper>(content.gameObject, ("_targetRect", content));
+        void Item<T>(System.Func<GameObject, (string, object)[]> fields) where T : Component
+        {
+            var item = Make.Go(typeof(T).Name, content);
+            item.AddComponent<RectTransform>();
+            item.AddComponent<Button>();
+            item.AddComponent<IVScrollViewItem>();
+            Make.Add<T>(item, fields(item));
+        }
+        Item<IVCanvasGroupAnim>(i => new[] { ("_canvasGroup", (object)new[] { i.AddComponent<CanvasGroup>() }) });
+        Item<IVFontGlowAnim>(i => new[] { ("_texts", (object)new[] { Make.Text(i.name + "Label", i.transform, i.name) }) });
+        Item<IVImageColorAnim>(i => new[] { ("_images", (object)new[] { i.AddComponent<Image>() }) });
+        Item<IVImageGlowAnim>(i => new[] { ("_images", (object)new[] { i.AddComponent<Image>() }) });
+        Item<IVImageChangeAnim>(i => new[] { ("_baseImages", (object)new[] { Make.Image(i.name + "Base", i.transform) }),
+            ("_glowImages", (object)new[] { Make.Image(i.name + "Glow", i.transform) }) });
+        Item<IVImageScaleUpAnim>(i => new[] { ("_images", (object)new[] { i.AddComponent<Image>() }) });
+
+        var options = Make.Add<ToggleGroup>("OptionGroup", panel.transform);
+        foreach (var (name, title, on) in new[] { ("OptionToggle1", "Option 1", true), ("OptionToggle2", "Option 2", false) })
+        {
+            var toggle = Make.Add<Toggle>(name, options.transform);
+            Make.Add<IVSelectOptionRadioToggle>(toggle.gameObject, ("_title", Make.Text(name + "Title", toggle.transform).gameObject.AddComponent<IVLocalizedText>()),
+                ("_toggle", toggle)).Set(title, on, options, () => { if (toggle.isOn) Debug.Log("Option chosen: " + title); });
+        }
+        var contents = Make.Add<ToggleGroup>("ContentsGroup", panel.transform);
+        for (int i = 1; i <= 2; i++)
+        {
+            var toggle = Make.Add<Toggle>("ContentsItem" + i, contents.transform);
+            Make.Add<IVSelectContentsItem>(toggle.gameObject, ("_toggle", toggle), ("_titleText", Make.Text("ContentsItem" + i + "Title", toggle.transform))).Set("Contents " + i, contents);
+        }
     }
 
     /// <summary>Loading screen: title (localized), progress slider and text, performance message.</summary>

@@ -1,4 +1,4 @@
-// Tests of the particles and UI controls (issue 18), on objects built in Main as a scene file would.
+// Tests of the particles and UI controls (issue 18), on the objects the host places in Main and the 3D scenes.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,34 +7,33 @@ using Xunit;
 
 public class UIControlTests
 {
-    static GameObject MainMenu()
+    static void DrivingRange3D()
     {
         TestHost.Start("Intro", 30);
-        return GameObject.Find("MainCanvas");
+        IVSceneController.ChangeSceneTo(IVSceneEnum.DRIVINGRANGES3D_SCENE);
+        EngineHost.RunFor(20);
     }
 
     [Fact]
     public void ParticlePoolReusesAndGrows()
     {
-        MainMenu();
-        var prefab = EngineHost.CreateAsset(() => new GameObject("Spark"));
-        var main = prefab.AddComponent<ParticleSystem>().main;
-        main.duration = 1; // back in the pool after 1.5 s
-        main.startLifetime = 0.5f;
+        DrivingRange3D();
+        var prefab = GameObject.Find("BoundParticle"); // duration 1 s, start lifetime 0.5 s
         var mgr = IVParticleSystemManager.Instance;
         mgr.SetParticle(prefab, 2); mgr.SetParticle(prefab, 2);
         var t = mgr.transform;
         int Active() => Enumerable.Range(0, t.childCount).Count(i => t.GetChild(i).gameObject.activeSelf);
         Assert.Equal((2, 0), (t.childCount, Active()));
-        for (int i = 0; i < 3; i++) mgr.PlayParticle(prefab, Vector3.up, 2);
+        for (int i = 0; i < 3; i++) mgr.PlayBoundParticleEffect(prefab, Vector3.zero, 6);
         Assert.Equal((3, 3), (t.childCount, Active()));
-        Assert.Equal(2, t.GetChild(2).localScale.x);
-        EngineHost.RunFor(1.6f);
+        Assert.Equal(0.24f, t.GetChild(2).localScale.x, 3);
+        EngineHost.RunFor(1.45f);
+        Assert.Equal(3, Active());
+        EngineHost.RunFor(0.1f);
         mgr.PlayBoundParticleEffect(prefab, Vector3.zero, 1.9f);
         Assert.Equal(0, Active());
-        mgr.PlayBoundParticleEffect(prefab, Vector3.zero, 5);
+        mgr.PlayBoundParticleEffect(prefab, Vector3.zero, 6);
         Assert.Equal((3, 1), (t.childCount, Active()));
-        Assert.Equal(0.2f, Enumerable.Range(0, 3).Select(t.GetChild).First(c => c.gameObject.activeSelf).localScale.x, 3);
         EngineHost.RunFor(1.6f);
         IVGameEvent.RaiseEvent(IVGameEventEnum.ExitGame);
         EngineHost.Frame();
@@ -43,65 +42,52 @@ public class UIControlTests
     }
 
     [Fact]
-    public void CanvasGroupAnimSelectDeselect()
+    public void ImageGlowAnimSelectDeselect()
     {
-        var canvas = MainMenu().transform;
-        CanvasGroup group = null;
-        IVCanvasGroupAnim a = null;
-        EngineHost.Build(() => a = Make.Add<IVCanvasGroupAnim>("A", canvas, ("_canvasGroup", new[] { group = Make.Add<CanvasGroup>("G", canvas) })));
-        Assert.Equal(0.6f, group.alpha);
-        EventSystem.current.SetSelectedGameObject(a.gameObject);
-        ExecuteEvents.Execute(a.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
-        Assert.Equal((1f, true), (group.alpha, a.IsSelected));
-        EngineHost.PressKeys(KeyCode.Escape);
+        TestHost.Start("Intro", 30);
+        var item = GameObject.Find("IVImageGlowAnim");
+        var (image, anim) = (item.GetComponent<Image>(), item.GetComponent<IVImageGlowAnim>());
+        EventSystem.current.SetSelectedGameObject(item);
+        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
+        Assert.Equal(1f, image.color.a);
+        EngineHost.PressKeys(KeyCode.Escape); // Back only dims
         EngineHost.Frame();
-        Assert.Equal((0.6f, false), (group.alpha, a.IsSelected));
+        Assert.Equal((0.7f, true), (image.color.a, anim.IsSelected));
+        EventSystem.current.SetSelectedGameObject(null);
+        Assert.False(anim.IsSelected);
     }
 
     [Fact]
     public void ScrollGlidesToSelectedItem()
     {
-        var canvas = MainMenu().transform;
-        RectTransform content = null;
-        IVScrollViewItem[] items = null;
-        EngineHost.Build(() =>
-        {
-            content = Make.Go("Content", canvas).AddComponent<RectTransform>();
-            Make.Add<IVScrollRectHelper>(content.gameObject, ("_targetRect", content));
-            items = Enumerable.Range(0, 4).Select(i => Make.Add<IVScrollViewItem>(Make.Go("Item" + i, content))).ToArray();
-            foreach (var it in items) it.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(500, 100);
-        });
-        EventSystem.current.SetSelectedGameObject(items[3].gameObject);
+        TestHost.Start("Intro", 30);
+        var content = Object.FindAnyObjectByType<IVScrollRectHelper>().GetComponent<RectTransform>();
+        var list = GameObject.Find("MenuList");
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("IVImageScaleUpAnim")); // sixth item, below the view
         EngineHost.PressKeys(KeyCode.DownArrow);
         EngineHost.RunFor(2);
-        Assert.True(Vector2.Distance(new Vector2(0, 300), content.anchoredPosition) <= 0.05f);
-        items[1].CallOnSelect();
-        EngineHost.Wheel(1); // stops the glide
+        Assert.True(Vector2.Distance(new Vector2(0, 500), content.anchoredPosition) <= 0.05f);
+        GameObject.Find("IVFontGlowAnim").GetComponent<IVScrollViewItem>().CallOnSelect();
+        ExecuteEvents.Execute(list, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+        EngineHost.Wheel(-1); // stops the glide, scrolls the list under the pointer
         EngineHost.RunFor(2);
-        Assert.InRange(content.anchoredPosition.y, 101, 299);
+        Assert.InRange(content.anchoredPosition.y, 101, 499);
+        Assert.Equal(0.5f, list.GetComponent<ScrollRect>().verticalNormalizedPosition);
     }
 
     [Fact]
     public void RadioTogglesKeepOneOn()
     {
-        var canvas = MainMenu().transform;
-        var group = Make.Add<ToggleGroup>("Group", canvas);
-        IVSelectOptionRadioToggle R(string n) => Make.Add<IVSelectOptionRadioToggle>(n, canvas,
-            ("_title", Make.Text(n + "Title", canvas).gameObject.AddComponent<IVLocalizedText>()), ("_toggle", Make.Add<Toggle>(n + "Toggle", canvas)));
-        int calls = 0;
-        R("A").Set("Front", true, group, () => calls++);
-        R("B").Set("Back", false, group, () => calls++);
-        GameObject.Find("BToggle").GetComponent<Toggle>().isOn = true;
-        Assert.Equal((false, 2), (GameObject.Find("AToggle").GetComponent<Toggle>().isOn, calls));
-        Assert.Equal("Back", GameObject.Find("BTitle").GetComponent<IVLocalizedText>().text);
+        var log = TestHost.Start("Intro", 30);
+        GameObject.Find("OptionToggle2").GetComponent<Toggle>().isOn = true;
+        Assert.Equal((false, "Option 2"), (GameObject.Find("OptionToggle1").GetComponent<Toggle>().isOn, GameObject.Find("OptionToggle2Title").GetComponent<IVLocalizedText>().text));
+        Assert.Single(log, "Option chosen: Option 2");
     }
 
     [Fact]
     public void CameraWorkCycles()
     {
-        TestHost.Start("Intro", 30);
-        IVSceneController.ChangeSceneTo(IVSceneEnum.DRIVINGRANGES3D_SCENE);
-        EngineHost.RunFor(20);
+        DrivingRange3D();
         var ctl = Object.FindAnyObjectByType<IVCameraWork3DController>();
         var work = Object.FindAnyObjectByType<IVCameraWork3D>();
         var text = GameObject.Find("CameraModeText").GetComponent<TMPro.TMP_Text>();
@@ -112,26 +98,16 @@ public class UIControlTests
     }
 
     [Fact]
-    public void ScreenChangeToldOnce()
+    public void ScreenChangeToldAndCapped()
     {
-        MainMenu();
+        DrivingRange3D();
         int told = 0;
         IVScreenManager.AddListener(() => told++);
         EngineHost.SetScreen(2560, 1440);
         EngineHost.Frame();
         Assert.Equal(0, told);
-        EngineHost.RunFrames(3);
-        Assert.Equal((1, new Vector2Int(2560, 1440)), (told, IVGraphicQualitySetter.ORIGINAL_RESOLUTION));
-    }
-
-    [Fact]
-    public void Screen3DCapKeepsOriginal()
-    {
-        TestHost.Start("Intro", 30);
-        IVSceneController.ChangeSceneTo(IVSceneEnum.DRIVINGRANGES3D_SCENE);
-        EngineHost.RunFor(20);
-        EngineHost.SetScreen(2560, 1440);
         EngineHost.RunFrames(4);
-        Assert.Equal((1920, new Vector2Int(2560, 1440)), (Screen.width, IVGraphicQualitySetter.ORIGINAL_RESOLUTION));
+        // One notice per size change (the screen's, then the 3D cap's); the original size is kept.
+        Assert.Equal((2, 1920, new Vector2Int(2560, 1440)), (told, Screen.width, IVGraphicQualitySetter.ORIGINAL_RESOLUTION));
     }
 }
