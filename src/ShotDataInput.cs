@@ -43,6 +43,7 @@ public class ShotDataInput
         {
             // Text that does not parse is dropped and leaves the data unchanged.
             float data = float.Parse(value);
+            _changedFromInputField = true;
             switch (shotDataEnum)
             {
                 case ShotDataEnum.Speed: IVGameData.ShotData.Speed = data; break;
@@ -54,8 +55,6 @@ public class ShotDataInput
                 case ShotDataEnum.BackSpin: break;
                 case ShotDataEnum.SideSpin: break;
             }
-
-            _changedFromInputField = true;
         }
         catch
         {
@@ -65,6 +64,7 @@ public class ShotDataInput
 
     private void OnSliderValueChanged(float value)
     {
+        _changedFromSlider = true;
         switch (shotDataEnum)
         {
             case ShotDataEnum.Speed: IVGameData.ShotData.Speed = value; break;
@@ -75,8 +75,6 @@ public class ShotDataInput
             case ShotDataEnum.BackSpin: break;
             case ShotDataEnum.SideSpin: break;
         }
-        
-        _changedFromSlider = true;
     }
 
     public void Dispose()
@@ -118,7 +116,8 @@ public class ShotDataInput
             input.text = value.ToString("N1");
         }
 
-        // Both flags are cleared after each callback so only the next change is skipped.
+        // A control raises its flag just before its set; both are cleared after each callback, so
+        // only that set skips the control it came from.
         _changedFromSlider = false;
         _changedFromInputField = false;
     }

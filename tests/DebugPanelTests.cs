@@ -22,6 +22,9 @@ public class DebugPanelTests
         var panel = Panel(IVSceneEnum.DRIVINGRANGES_SCENE, 20);
         var rect = panel.GetComponent<RectTransform>();
         Assert.Equal(65, panel.speed.slider.value);
+        panel.speed.slider.value = 40;
+        panel.SetPreset(1); // every change shows in the other controls, not only the first
+        Assert.Equal(58, panel.speed.slider.value);
         int done = 0;
         UnityAction onDone = () => done++;
         IVGameEvent.AddListener(IVGameEventEnum.ShotDone, onDone);
