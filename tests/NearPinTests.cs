@@ -69,6 +69,7 @@ public class NearPinTests
         Swing(18);
         var p = IVGameData.CurrentPlayer;
         Assert.Equal((true, 1, cup), (p.isPutt, p.shotCount, IVGameData.HolecupPosition));
+        Assert.Equal("Putter", p.currentClub.type);
         Assert.Equal(IVGameData.ShotResult.StopPosition, IVGameData.BallStartPosition);
         IVDebugManager.Instance.SetTestMode();
         Object.FindObjectOfType<IVDebugger>().Undo();
