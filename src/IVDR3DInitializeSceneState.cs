@@ -39,11 +39,13 @@ public class IVDR3DInitializeSceneState : IVSceneState
         IVGameData.CurrentPlayer.ball.SetActive(true);
         IVGameData.CurrentPlayer.ball.transform.position = IVGameData.BallStartPosition;
 
-        // Behind the ball on the ground line from the target, looking at the target.
+        // Behind the ball on the ground line from the target, turned toward the target, keeping
+        // only its yaw so the view stays level.
         var toTarget = IVGameData.TargetPosition - IVGameData.BallStartPosition;
         var direction = new Vector3(toTarget.x, 0f, toTarget.z).normalized;
         _shotCam.transform.position = IVGameData.BallStartPosition - direction * _cameraDistance + Vector3.up * _cameraHeight;
         _shotCam.transform.LookAt(IVGameData.TargetPosition);
+        _shotCam.transform.localEulerAngles = new Vector3(0, _shotCam.transform.localEulerAngles.y, 0);
 
         // SceneLoaded is raised only on the first pass; InitializedScene on every pass.
         if (!_isSceneLoaded)

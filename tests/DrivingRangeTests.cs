@@ -32,7 +32,7 @@ public class DrivingRangeTests
         {
             var start = IVGameData.BallStartPosition;
             Assert.Equal(IVUtil.GetFieldBallPosition(new Vector3(431.99f, 9.42f, 347f)), start);
-            SQGConnector.Instance.Swing(65, 13, 5, 2000, 0);
+            SQGConnector.Instance.Swing(65, 13, 3, 2000, 0);
             EngineHost.RunFrames(2);
             // Bound spot: 7.5 from the carry toward the start-to-target line.
             var carry = IVGameData.SimulationResult.CarryPosition;
@@ -74,6 +74,7 @@ public class DrivingRangeTests
         try
         {
             var tee = IVGameData.CurrentPlayer.ball.transform.position;
+            Assert.Equal(0, Camera.main.transform.eulerAngles.x, 3); // the shot camera is level
             SQGConnector.Instance.Swing(65, 13, 0, 2000, 0);
             EngineHost.RunFor(15);
             Assert.NotEqual(tee, IVGameData.ShotResult.StopPosition);
