@@ -37,7 +37,7 @@ public class IV360Controller : MonoBehaviour
         _sphere.gameObject.SetActive(true);
 
         _camera.transform.position = center;
-        Set360CameraPos(_camera, direction);
+        SetYaw(_camera, direction);
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ public class IV360Controller : MonoBehaviour
             SetYaw(_camera, start + delta * Mathf.Clamp(time / _rotateSeconds, 0f, 1f));
             yield return null;
         }
-        Set360CameraPos(_camera, direction);
+        SetYaw(_camera, direction);
     }
 
     public void Hide()
@@ -65,11 +65,13 @@ public class IV360Controller : MonoBehaviour
 
     #region Public Static Methods
     /// <summary>
-    /// Sets the camera's yaw to direction degrees, keeping its pitch and no roll.
+    /// Places the 3D shot camera behind the ball (IVGameData.BallStartPosition) toward direction
+    /// degrees of yaw, looking at the ball.
     /// </summary>
     public static void Set360CameraPos(Camera camera, int direction)
     {
         SetYaw(camera, direction);
+        IVCameraWorkUtil.CameraViewLook(camera, IVGameData.BallStartPosition, 0, 0.3f, 1);
     }
     #endregion
 

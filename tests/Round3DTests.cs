@@ -48,13 +48,16 @@ public class Round3DTests
         Assert.True(Vector3.Distance(IVGameData.BallStartPosition + Vector3.up * 1.7f, cam.position) < 0.01f);
         Assert.Equal(IVGameData.TargetDirection, Mathf.RoundToInt(cam.eulerAngles.y));
 
-        // Onto the fringe: the 360 camera at the target direction; aim rotation turns it.
+        // Onto the fringe: the 360 camera behind the ball at the target direction; aim rotation
+        // turns it about the ball, which stays mid-view 1 m ahead.
         SQGConnector.Instance.Swing(36, 25, 0, 5000, 0);
         EngineHost.RunFor(15);
         Assert.False(IVGameData.CurrentPlayer.nextShotUseCubemap);
         Assert.Equal(IVGameData.TargetDirection, Mathf.RoundToInt(cam.eulerAngles.y));
         GameObject.Find("RotateRightButton").GetComponent<Button>().onClick.Invoke();
         Assert.Equal(IVGameData.TargetDirection + IVGameData.RotateDirection, Mathf.RoundToInt(cam.eulerAngles.y));
+        var view = cam.GetComponent<Camera>().WorldToViewportPoint(IVGameData.BallStartPosition);
+        Assert.True(Vector3.Distance(new Vector3(0.5f, 0.5f, 1.04f), view) < 0.01f);
         Assert.NotEqual(0, IVGameData.RotateDirection);
 
         // Holed putt: the replay camera 3 past the cup (from the front tee), 1.7 up.
