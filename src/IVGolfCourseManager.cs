@@ -28,9 +28,10 @@ public class IVGolfCourseManager : SingletonMonoBehaviour<IVGolfCourseManager>
     public int CourseNum => GetCourseHoleNum(HoleNum);
 
     /// <summary>
-    /// The course of the current hole; before a round, the course GM_Course names.
+    /// The course of the current hole; before a round, the saved course while a save is loaded
+    /// (IVGameSaveManager.IsLoad), else the course GM_Course names.
     /// </summary>
-    public GolfCourseInfo CurrentGCInfo => _front9Course == null ? GetGCInfo(IVGameSettingManager.GM_Course) : GetHoleCourse(HoleNum);
+    public GolfCourseInfo CurrentGCInfo => _front9Course == null ? (IVGameSaveManager.IsLoad ? IVGameSaveManager.Instance.loadedCourse : GetGCInfo(IVGameSettingManager.GM_Course)) : GetHoleCourse(HoleNum);
 
     public int CurrentHolePar => CurrentGCInfo.pars[CourseNum - 1];
 

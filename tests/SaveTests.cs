@@ -23,12 +23,18 @@ public class SaveTests
         VELSALIO.Web.Api.PayForTests = true;
         IVGameSettingManager.GM_NumOfPlayer = GM_NumOfPlayerOption.Two;
         IVGameSettingManager.GM_WindStrength = GM_WindStrengthOption.Strong;
+        IVGameSettingManager.GM_Course = IVGameSettingManager.GM_Front9Hole = IVGameSettingManager.GM_Back9Hole = 2; // a 3D course
         EnterRound();
         Scenes.Players[1].nickname = "Bea";
         Object.FindObjectOfType<IVDebugger>(true).Next();
         EngineHost.RunFor(10);
         Assert.Single(TestHost.Log, l => l == "Game Saved.");
         Assert.Equal(1, IVGolfCourseManager.Instance.HoleNum);
+        var shooter = System.Array.IndexOf(Scenes.Players, IVGameData.CurrentPlayer);
+        SQGConnector.Instance.Swing(60, 13, 0, 2000, 0);
+        EngineHost.RunFor(15);
+        IVGameSaveManager.Instance.Save(); // mid-hole, as the game may save
+        var ball = Scenes.Players[shooter].stopBallPos;
         float wind = IVGameData.WindSpeed;
         string cup = IVGameData.HolecupPosition.ToString();
         string folder = Application.persistentDataPath;
@@ -43,9 +49,11 @@ public class SaveTests
         Assert.Equal("Bea", save.loadedPlayer[1].nickname);
         IVGameSaveManager.IsLoad = true;
         EnterRound();
+        Assert.Equal(IVSceneEnum.GAME3D_SCENE, IVSceneController.CurrentScene);
         Assert.Equal(1, IVGolfCourseManager.Instance.HoleNum);
         Assert.Equal(GM_NumOfPlayerOption.Two, IVGameSettingManager.GM_NumOfPlayer);
         Assert.Equal("Bea", Scenes.Players[1].nickname);
+        Assert.Equal(ball, Scenes.Players[shooter].stopBallPos);
         Assert.Equal(wind, IVGameData.WindSpeed);
         Assert.Equal(cup, IVGameData.HolecupPosition.ToString());
         Assert.False(IVGameSaveManager.IsLoad);

@@ -33,6 +33,7 @@ public static class TestHost
         EngineHost.PersistentDataPath = folder;
         Log.Clear();
         IVGameSettingManager.ResetGameSetting();
+        IVGameSaveManager.IsLoad = false;
         VELSALIO.Web.Api.ResetForTests();
         Program.Start(scene);
         EngineHost.RunFor(seconds);
