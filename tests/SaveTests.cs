@@ -33,7 +33,7 @@ public class SaveTests
         var shooter = System.Array.IndexOf(Scenes.Players, IVGameData.CurrentPlayer);
         SQGConnector.Instance.Swing(60, 13, 0, 2000, 0);
         EngineHost.RunFor(15);
-        IVGameSaveManager.Instance.Save(); // mid-hole, as the game may save
+        IVGameSaveManager.Instance.Save(); // again, with a ball off the tee
         var ball = Scenes.Players[shooter].stopBallPos;
         float wind = IVGameData.WindSpeed;
         string cup = IVGameData.HolecupPosition.ToString();
