@@ -65,16 +65,23 @@ public class RoundTests
     });
 
     [Fact]
-    public void HoledBallScoresAndReplaysBeforeNextPlayer() => Run(() =>
+    public void FarthestPlaysNextHoledBallScoresAndReplays() => Run(() =>
     {
         Round(false);
         var p1 = IVGameData.CurrentPlayer;
-        SQGConnector.Instance.Swing(60, 13, 0, 2500, 0);
-        EngineHost.RunFrames(30);
-        IVGameEvent.RaiseEvent(IVGameEventEnum.HoleIn); // as the cup trigger does
+        SQGConnector.Instance.Swing(45, 13, 0, 2500, 0);
         EngineHost.RunFor(20);
-        Assert.Equal(1, p1.scoreArray[0]);
-        Assert.Equal(1 - IVGolfCourseManager.Instance.CurrentHolePar, p1.totalScore);
+        Assert.NotSame(p1, IVGameData.CurrentPlayer);
+        SQGConnector.Instance.Swing(66, 13, 0, 2500, 0); // the second player's ball goes past
+        EngineHost.RunFor(20);
+        Assert.Same(p1, IVGameData.CurrentPlayer); // the farthest from the cup plays next
+        // A putt from 1.5 m short of the cup rolls in through the cup's trigger.
+        var cup = IVGameData.HolecupPosition;
+        p1.ball.transform.position = cup + (IVGameData.BallStartPosition - cup).normalized * 1.5f + Vector3.up * 0.02f;
+        SQGConnector.Instance.Swing(1.5f, 0, 0, 0, 0);
+        EngineHost.RunFor(20);
+        Assert.Equal(2, p1.scoreArray[0]);
+        Assert.Equal(2 - IVGolfCourseManager.Instance.CurrentHolePar, p1.totalScore);
         Assert.Equal(1, replayDone);
         Assert.False(IVGameData.NeedReplay);
         Assert.NotSame(p1, IVGameData.CurrentPlayer);
