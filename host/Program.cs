@@ -46,7 +46,8 @@ public static class Program
         EngineHost.Frame();
     }
 
-    /// <summary>Runs one typed command, then the frames it asks for (one when it names none).</summary>
+    /// <summary>Runs one typed command, then the frames it asks for (one when it names none). A command acts as input
+    /// inside a frame does in Unity: what it destroys is gone before the next frame.</summary>
     public static void Run(string line)
     {
         var words = Split(line);
@@ -88,6 +89,7 @@ public static class Program
         {
             Console.WriteLine("command failed: " + line + ": " + (e.InnerException ?? e).Message);
         }
+        EngineHost.EndInputFrame();
         EngineHost.Frame();
     }
 

@@ -1,6 +1,6 @@
 // Tests of the error popup, the popup stack and the remote's Back key, through the host's scenes.
+using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using VELSALIO.Web;
 using Xunit;
 
@@ -8,7 +8,7 @@ public class PopupTests
 {
     static int retried;
     static IVPopupManager M => IVPopupManager.Instance;
-    static void Click(string name) => GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
+    static void Click(string name) => Program.Run("click " + name); // inside a frame, as the event system clicks
     static void Error() => IVErrorManager.Instance.RaiseError(new IVException(default, IVErrorWork.Download, null),
         new IVRetryCallback(() => retried++, IVRetryCallback.QuitType.GoToMain));
     static void Back() { EngineHost.PressKeys(KeyCode.Escape); EngineHost.RunFrames(3); }
@@ -35,6 +35,21 @@ public class PopupTests
         EngineHost.RunFor(20);
         Assert.Equal(IVSceneEnum.MAIN_SCENE, IVSceneController.CurrentScene);
         Assert.Equal(0, M.PopupCount);
+    }
+
+    [Fact]
+    public void FailedCommonDownloadRestartsIntroOnRetryAndQuitQuits()
+    {
+        TestHost.Start("Intro", 0);
+        EngineHost.RegisterAddressable("Putting_ImageList", null); // only the common download loads it
+        EngineHost.RunFor(30);
+        Click("RetryButton");
+        EngineHost.RunFor(30);
+        Assert.Equal(2, TestHost.Log.Count(l => l.StartsWith("Common Asset Download Done. False")));
+        Assert.Equal(IVSceneEnum.INTRO_SCENE, IVSceneController.CurrentScene);
+        Assert.Single(Object.FindObjectsOfType<IVErrorPopup>());
+        Click("QuitButton");
+        Assert.True(EngineHost.QuitRequested);
     }
 
     [Fact]

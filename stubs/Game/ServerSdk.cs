@@ -1,6 +1,6 @@
 // Stand-in for the account / billing server's client SDK (the two namespaces the game imports for it,
 // written from the callers). No server: each Api call answers through its
-// callback (at once; UseCredit two frames later) and is kept in a list tests can read. Billing answers unpaid.
+// callback (at once; UseCredit the next frame) and is kept in a list tests can read. Billing answers unpaid.
 using System;
 using System.Collections.Generic;
 using BestHTTP;
@@ -92,9 +92,8 @@ namespace VELSALIO.Web
         {
             bool paid = PayForTests;
             UseCreditCalls.Add(new UseCreditCall { action = action, target = target, count = count, uuid = uuid, serialNumber = serialNumber, paid = paid });
-            // Answered two frames later, as a network reply: a retry's new error finds the old popup gone.
-            var d = UnityMainThreadDispatcher.Instance();
-            d.Enqueue(() => d.Enqueue(() => callback?.Invoke(paid ? Answer(200) : Answer(402, ErrorType.PaymentRequired))));
+            // Answered the next frame, as a network reply.
+            UnityMainThreadDispatcher.Instance().Enqueue(() => callback?.Invoke(paid ? Answer(200) : Answer(402, ErrorType.PaymentRequired)));
         }
 
         /// <summary>200 for a user with a uuid, else 401.</summary>

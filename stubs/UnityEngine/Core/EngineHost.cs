@@ -42,6 +42,8 @@ public static class EngineHost
 
     public static int FrameCount => Time.frames;
     public static void Frame() => Engine.Frame();
+    // Ends the frame typed input acted in: what it destroyed is gone before the next frame, as after a click in Unity.
+    public static void EndInputFrame() => Engine.ProcessDestroys();
     public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
     public static void RunFor(float seconds) => RunFrames((int)Math.Ceiling(seconds / Time.Step - 1e-4));
 
