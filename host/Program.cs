@@ -122,13 +122,17 @@ public static class Program
         throw new ArgumentException("no type in " + path);
     }
 
-    /// <summary>The first active component of the type, else an inactive one (a button may call a hidden panel), for members that are not static.</summary>
+    /// <summary>The first active component of the type, else an inactive one (a button may call a hidden panel), for members that are not static;
+    /// for a ScriptableObject type, the asset a screen would be handed: the first one, else a new one.</summary>
     private static object Target(Type type)
     {
         return typeof(Component).IsAssignableFrom(type)
             ? UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType)
                 ?? typeof(UnityEngine.Object).GetMethod("FindObjectOfType", new[] { typeof(bool) }).MakeGenericMethod(type).Invoke(null, new object[] { true })
-            : null;
+            : typeof(ScriptableObject).IsAssignableFrom(type)
+                ? UnityEngine.Object.FindObjectsOfType<ScriptableObject>().FirstOrDefault(type.IsInstanceOfType)
+                    ?? typeof(ScriptableObject).GetMethod("CreateInstance", Type.EmptyTypes).MakeGenericMethod(type).Invoke(null, null)
+                : null;
     }
 
     private static object Call(string path, List<string> args)
@@ -157,7 +161,8 @@ public static class Program
             }
             var target = method.IsStatic ? null : Target(type) ?? throw new ArgumentException("no active " + type.Name);
             var result = method.Invoke(target, values);
-            if (result is IEnumerator routine && target is MonoBehaviour behaviour)
+            // A coroutine runs on its component, else (an asset's) on the first active script, as the calling screen would run it.
+            if (result is IEnumerator routine && (target as MonoBehaviour ?? Target(typeof(MonoBehaviour))) is MonoBehaviour behaviour)
             {
                 behaviour.StartCoroutine(routine);
                 return null;

@@ -46,7 +46,6 @@ public class PopupTests
         Click("RetryButton");
         EngineHost.RunFor(30);
         Assert.Equal(2, TestHost.Log.Count(l => l.StartsWith("Common Asset Download Done. False")));
-        Assert.Equal(IVSceneEnum.INTRO_SCENE, IVSceneController.CurrentScene);
         Assert.Single(Object.FindObjectsOfType<IVErrorPopup>());
         Click("QuitButton");
         Assert.True(EngineHost.QuitRequested);

@@ -26,10 +26,12 @@ public class ShotLogTests
         logger.MakeTestShotLogs();
         var sessions = IVDatabaseManager.Instance.Query<IVSession>("SELECT * FROM IVSession");
         Assert.Equal(2, sessions.Count);
-        var so = ScriptableObject.CreateInstance<IVSessionSO>();
-        so.SetSession(sessions[1]);
+        // As the records screen: through the asset the host hands it, the coroutine run by the host.
+        Program.Run("call IVSessionSO.SetSession " + Newtonsoft.Json.JsonConvert.SerializeObject(sessions[1]));
+        var so = Object.FindObjectOfType<IVSessionSO>();
         Assert.False(so.LoadDone);
-        Load(so);
+        Program.Run("call IVSessionSO.LoadShotLogsCoroutine");
+        for (int i = 0; i < 1000 && !so.LoadDone; i++) { EngineHost.Frame(); System.Threading.Thread.Sleep(2); }
         Assert.True(so.LoadDone);
         Assert.Equal(TestHost.Private<int>(logger, "_testShotCount"), so.ShotLogs.Count);
         Assert.All(so.ShotLogs, l => Assert.Equal(sessions[1].SessionID, l.SessionID));
