@@ -223,7 +223,8 @@ public static class Assets
             Quad($"fringe{i + 1}", course, c.x - 13.5f, c.y - 13.5f, c.x + 13.5f, c.y + 13.5f);
             Quad($"green{i + 1}", course, c.x - 12, c.y - 12, c.x + 12, c.y + 12, null, 12).GetComponent<MeshRenderer>().sharedMaterial = green;
         }
-        Quad("Spline__Hole01-path4387_Rough", course, -250, -300, 250, 100).GetComponent<MeshCollider>().enabled = false;
+        // The capture frames the rough by its corners, which count within 300 of its centre.
+        Quad("Spline__Hole01-path4387_Rough", course, -200, -300, 200, 100).GetComponent<MeshCollider>().enabled = false;
         EngineHost.RegisterAddressable("nearpin3d", root);
     }
     #endregion

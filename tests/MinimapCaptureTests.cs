@@ -53,6 +53,6 @@ public class MinimapCaptureTests
         var files = Files();
         Assert.Equal(4, files.Length);
         Assert.Equal(3, files.Count(f => f.EndsWith("_c.png")));
-        Assert.Contains(files, f => f.StartsWith("Nearpin3D_01_minimap_") && !f.EndsWith("_c.png"));
+        Assert.Contains("Nearpin3D_01_minimap_0_-100_450.png", files); // the whole rough framed
     }
 }
