@@ -273,11 +273,7 @@ public static partial class PlayScenes
         Make.Add<IVDebugFrameSetter>(fps, ("_frameSetting", Make.Add<SlideInputField>(fps, ("_slider", Make.Add<UnityEngine.UI.Slider>("FrameSlider", fps.transform, ("m_MinValue", -1f), ("m_MaxValue", 240f))),
             ("_inputField", Make.Add<TMPro.TMP_InputField>("FrameInput", fps.transform)))));
         // IVShotLogger beside the panel (GenerateShotLogs finds it).
-        var logger = typeof(IVDebugger).Assembly.GetType("IVShotLogger");
-        if (logger != null)
-        {
-            Make.Go("IVShotLogger", canvas).AddComponent(logger);
-        }
+        Make.Go("IVShotLogger", canvas).AddComponent<IVShotLogger>();
     }
 
     /// <summary>The cup (box, cup mesh, the three triggers, flag projector), its controller, and the pin marker.</summary>

@@ -16,6 +16,7 @@ public static class Scenes
         {
             var player = ScriptableObject.CreateInstance<IVPlayerInfoSO>();
             player.name = "Player" + i;
+            player.color = new[] { Color.red, new Color(0, 0.5f, 1), new Color(0, 0.8f, 0.2f), Color.yellow }[i - 1]; // each player's own
             return player;
         }).ToArray();
 
