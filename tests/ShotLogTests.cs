@@ -31,7 +31,7 @@ public class ShotLogTests
         var so = Object.FindObjectOfType<IVSessionSO>();
         Assert.False(so.LoadDone);
         Program.Run("call IVSessionSO.LoadShotLogsCoroutine");
-        for (int i = 0; i < 1000 && !so.LoadDone; i++) { EngineHost.Frame(); System.Threading.Thread.Sleep(2); }
+        Program.Run("wait 2");
         Assert.True(so.LoadDone);
         Assert.Equal(TestHost.Private<int>(logger, "_testShotCount"), so.ShotLogs.Count);
         Assert.All(so.ShotLogs, l => Assert.Equal(sessions[1].SessionID, l.SessionID));

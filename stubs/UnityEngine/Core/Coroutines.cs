@@ -138,7 +138,8 @@ internal static class Coroutines
         return true;
     }
 
-    // Resumes the coroutines waiting in that phase (fixed, update, end of frame).
+    // Resumes the coroutines waiting in that phase (fixed, update, end of frame). Frames here take no real time,
+    // so a Task waited on gets its frame's time (Time.Step) to finish, as a worker thread would in Unity.
     internal static void RunPhase(K phase)
     {
         foreach (var c in all.ToArray())
@@ -148,7 +149,7 @@ internal static class Coroutines
             bool go = k == K.Fixed || k == K.EndOfFrame ? k == phase
                 : k != K.Routine && phase == K.NextFrame && c.yieldFrame < Time.frames
                   && (k == K.Seconds ? Time.timeD >= c.until
-                      : k != K.Other || (c.waitOn is Task t ? t.IsCompleted : ((IEngineWaitable)c.waitOn).EngineDone));
+                      : k != K.Other || (c.waitOn is Task t ? ((IAsyncResult)t).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(Time.Step)) : ((IEngineWaitable)c.waitOn).EngineDone));
             if (go) Step(c);
         }
     }
