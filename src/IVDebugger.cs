@@ -204,18 +204,20 @@ public class IVDebugger : MonoBehaviour
 
     private void LateUpdate()
     {
-        // Nothing below is shown without a current player, since every field reads from it.
-        if (IVGameData.CurrentPlayer == null) { playerText.text = "Null"; return; }
-
-        playerText.text = IVGameData.CurrentPlayer.nickname;
-        playerShotCountText.text = IVGameData.CurrentPlayer.shotCount.ToString();
-        ballPositionText.text = IVGameData.CurrentPlayer.ball.transform.position.ToString();
-        targetPositionText.text = IVGameData.TargetPosition.ToString();
-        holecupPositionText.text = IVGameData.HolecupPosition.ToString();
-        rotationText.text = IVGameData.RotateDirection.ToString();
-        maskTypeText.text = IVGameData.CurrentPlayer.BallFieldInfo.MaskType.ToString();
-        obText.text = IVGameData.CurrentPlayer.BallFieldInfo.IsOB ? "TRUE" : "FALSE";
-        hazardText.text = IVGameData.CurrentPlayer.BallFieldInfo.IsHazard ? "TRUE" : "FALSE";
+        // The player's fields show only with a current player; the rest update without one.
+        if (IVGameData.CurrentPlayer == null) playerText.text = "Null";
+        else
+        {
+            playerText.text = IVGameData.CurrentPlayer.nickname;
+            playerShotCountText.text = IVGameData.CurrentPlayer.shotCount.ToString();
+            ballPositionText.text = IVGameData.CurrentPlayer.ball.transform.position.ToString();
+            targetPositionText.text = IVGameData.TargetPosition.ToString();
+            holecupPositionText.text = IVGameData.HolecupPosition.ToString();
+            rotationText.text = IVGameData.RotateDirection.ToString();
+            maskTypeText.text = IVGameData.CurrentPlayer.BallFieldInfo.MaskType.ToString();
+            obText.text = IVGameData.CurrentPlayer.BallFieldInfo.IsOB ? "TRUE" : "FALSE";
+            hazardText.text = IVGameData.CurrentPlayer.BallFieldInfo.IsHazard ? "TRUE" : "FALSE";
+        }
         
         hgStautsText.text = IVHomeGolfManager.Instance.HG_Status.ToString();
         readyStatusText.text = IVGameData.BallReadyData.Status.ToString();
@@ -403,9 +405,11 @@ public class IVDebugger : MonoBehaviour
         var distance = 0.0f;
 
         // Retries random points within 10 units of the cup until one lands on fairway or edge more
-        // than 1.2 units from the cup. This never ends if no such point exists.
+        // than 1.2 units from the cup; after 1000 misses the ball stays where it is.
+        var tries = 0;
         while(true)
         {
+            if (++tries > 1000) return;
             float deltaX = UnityEngine.Random.Range(-10.0f, 10.0f);
             float deltaZ = UnityEngine.Random.Range(-10.0f, 10.0f);
             ballPos = new Vector3(IVGameData.HolecupPosition.x + deltaX, IVGameData.HolecupPosition.y, IVGameData.HolecupPosition.z + deltaZ);
@@ -568,8 +572,7 @@ public class IVDebugger : MonoBehaviour
         }
 
         Hide();
-        // CurrentPlayer must be non-null here, or this line throws.
-        IVGameData.CurrentPlayer.mulligan++;
+        if (IVGameData.CurrentPlayer != null) IVGameData.CurrentPlayer.mulligan++;
     }
 
     public void ClearPlayerPrefab()

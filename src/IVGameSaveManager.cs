@@ -68,8 +68,8 @@ public class IVGameSaveManager : SingletonMonoBehaviour<IVGameSaveManager>
         PlayerPrefs.SetFloat("SavedWindSpeed", IVGameData.WindSpeed);
         PlayerPrefs.SetInt("SavedTargetDirection", IVGameData.TargetDirection);
         // The cup position is stored as text and read back by Extension.ParseVector3, so both must
-        // agree on the Vector3 string format.
-        PlayerPrefs.SetString("SavedHolecupPosition", IVGameData.HolecupPosition.ToString());
+        // agree on the Vector3 string format; "R" keeps every digit of each axis.
+        PlayerPrefs.SetString("SavedHolecupPosition", IVGameData.HolecupPosition.ToString("R"));
 
         // save userName for saving data state
         PlayerPrefs.SetString("SaveUserName", SingletonMonoBehaviour<IVUserManager>.Instance.UserName);

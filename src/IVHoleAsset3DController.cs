@@ -58,8 +58,7 @@ public class IVHoleAsset3DController : IVHoleAssetController
     {
         base.SetAssets();
 
-        // BackTee's grandparent is the course info root, so this needs a fourth tee child; with
-        // three tees BackTee stays unset and this line throws.
+        // BackTee's grandparent is the course info root.
         CourseDirectionSetting(BackTee.transform.parent.parent, _fairwayMat.ToArray(), _apronMat.ToArray(), _semiRoughMat.ToArray());
         SetLight();
 
@@ -75,9 +74,8 @@ public class IVHoleAsset3DController : IVHoleAssetController
     /// </summary>
     public static void CourseDirectionSetting(Transform couseInfo, Material[] fairways, Material[] aprons, Material[] semiRoughs)
     {
-        // Takes the last tee child, indexed by the info root's child count rather than the Tee
-        // node's, so the two counts must match for this to pick the back tee.
-        var tee = couseInfo.Find("Tee").GetChild(couseInfo.childCount - 1).position;
+        // Takes the last tee child, the back tee when there is one.
+        var tee = couseInfo.Find("Tee").GetChild(couseInfo.Find("Tee").childCount - 1).position;
         var hole = couseInfo.Find("Hole").transform.position;
         var direction = (hole - tee).normalized;
 
@@ -255,7 +253,7 @@ public class IVHoleAsset3DController : IVHoleAssetController
 
         if (onemeshRender.transform.childCount > 0)
         {
-            var onemeshTransforms = onemeshRender.GetComponents<Transform>();
+            var onemeshTransforms = onemeshRender.GetComponentsInChildren<Transform>();
             foreach (var tr in onemeshTransforms)
             {
                 if (tr.gameObject != onemeshRender)

@@ -46,10 +46,12 @@ public class IVHoleAssetController : MonoBehaviour
         IVFieldChecker.SetHoleOneMesh(Onemesh.gameObject);
         CourseInfoParent = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_info");
         _teePositions = CourseInfoParent.Find("Tee");
-        // Tee children must be ordered Kids, Lady, Front, then an optional Back.
+        // Tee children must be ordered Kids, Lady, Front, then an optional Back; a hole without
+        // one plays the Back tee from the Front tee.
         KidsTee = _teePositions.GetChild(0);
         LadyTee = _teePositions.GetChild(1);
         FrontTee = _teePositions.GetChild(2);
+        BackTee = FrontTee;
         if (_teePositions.childCount >= 4)
         {
             BackTee = _teePositions.GetChild(3);

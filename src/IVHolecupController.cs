@@ -60,6 +60,8 @@ public class IVHolecupController : MonoBehaviour
         _concedeInTrrigegr.triggerEnter.RemoveListener(ConcedeInTrigger);
         Destroy(_originHoleBoxMesh);
         Destroy(_originHolecupCupMesh);
+        Destroy(_holeBoxMesh);
+        Destroy(_holecupCupMesh);
         IVGameEvent.RemoveListener(IVGameEventEnum.SetHole, OnSetHole);
         IVGameEvent.RemoveListener(IVGameEventEnum.SetPlayer, OnSetPlayer);
         IVGameEvent.RemoveListener(IVGameEventEnum.InitializedScene, SetHolecupPosition);

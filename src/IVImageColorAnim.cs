@@ -24,13 +24,12 @@ public class IVImageColorAnim : MonoBehaviour,
     }
 
     /// <summary>
-    /// An item enabled already selected shows the hover colour, not the selected colour, until
-    /// OnSelect runs.
+    /// An item enabled already selected shows the selected colour.
     /// </summary>
     void OnEnable()
     {
         if (_isSelected)
-            ChangeColor(_glowColor);
+            ChangeColor(_selectedColor);
         else
             ChangeColor(_unGlowColor);
     }

@@ -127,8 +127,7 @@ public class IVLoadingSystem : MonoBehaviour
         yield return StartCoroutine(IVAsset3DStroageManager.Instance.CheckAsset3DSize(gcInfo));
         DateTime end = DateTime.Now;
 
-        // TimeSpan.Milliseconds is only the milliseconds part, not the total milliseconds.
-        Debug.Log($"Check Asset 3D size :{(end-start).Milliseconds}ms");
+        Debug.Log($"Check Asset 3D size :{(end-start).TotalMilliseconds}ms");
     }
 
     public IEnumerator ProgressBar()

@@ -306,8 +306,8 @@ public class IVMinimapCapture : MonoBehaviour
             CourseSetting(_courses[i], _infos[i], ref green, ref courseMesh);
 
             {
-                _landLight.intensity = _background.GetLandLightSetting(i + 1).Intensity;
-                _landLight.transform.eulerAngles = _background.GetLandLightSetting(i + 1).EulerAngles;
+                _landLight.intensity = _background.GetLandLightSetting(start + i).Intensity;
+                _landLight.transform.eulerAngles = _background.GetLandLightSetting(start + i).EulerAngles;
             }
 
             yield return StartCoroutine(CaptureNoCourse(courseMesh, green, start, i));
@@ -406,6 +406,8 @@ public class IVMinimapCapture : MonoBehaviour
             {
                 if (_courses[i] != null)
                     Destroy(_courses[i].gameObject);
+                if (_infos[i] != null)
+                    Destroy(_infos[i]);
             }
         }
     }
@@ -641,7 +643,8 @@ public class IVMinimapCapture : MonoBehaviour
     }
 
     /// <summary>
-    /// Same fileName overwrites the existing PNG without warning.
+    /// Same fileName overwrites the existing PNG without warning. The texture is destroyed once
+    /// written.
     /// </summary>
     public static void SaveTextureToPng(Texture2D texture, string fileName)
     {
@@ -651,5 +654,6 @@ public class IVMinimapCapture : MonoBehaviour
         var bytes = texture.EncodeToPNG();
         var path = $"{MAIN_PATH}/{fileName}.png";
         File.WriteAllBytes(path, bytes);
+        Destroy(texture);
     }
 }

@@ -82,7 +82,8 @@ public class IVNP3DInitializeSceneState : IVSceneState
             IVGameData.CurrentPlayer.SetClubAuto(_sceneManager.TargetDistance);
         }
 
-        if(_previousClub == null)
+        // An auto-selected club for a new distance is the one kept until the player changes it.
+        if(_previousClub == null || _autoClub && !IVGameData.CurrentPlayer.isPutt)
         {
             //_previousClub must be changed before at IVGameEventEnum.ClubChanged event
             _previousClub = IVGameData.CurrentPlayer.currentClub;

@@ -24,9 +24,8 @@ public class IVNP3DSetupPuttShotState : IVSceneState
         IVGameData.CurrentPlayer.isPutt = true;
 
         IVGameData.BallStartPosition = IVGameData.CurrentPlayer.stopBallPos;
+        // World distances are already in meters, as TargetDistance is in every unit setting.
         _sceneManager.TargetDistance = IVUtil.DistanceXZ(IVGameData.BallStartPosition, IVGameData.HolecupPosition);
-        // Every unit at or above Meter in the enum order gets the converted distance.
-        if(IVGameSettingManager.DistanceUnit >= DistanceUnitOption.Meter) _sceneManager.TargetDistance = IVUtil.YardToMeter(_sceneManager.TargetDistance);
 
 
         _stateMachine.TransitionTo(_initializedSceneState);

@@ -121,6 +121,8 @@ public class IVParticleSystemManager : SingletonMonoBehaviour<IVParticleSystemMa
 
         particle.gameObject.SetActive(false);
 
-        _particleDictionary[key].Push(particle);
+        // The pool is gone once the game has exited; the copy goes with it.
+        if (_particleDictionary.ContainsKey(key)) _particleDictionary[key].Push(particle);
+        else Destroy(particle.gameObject);
     }
 }

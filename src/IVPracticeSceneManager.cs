@@ -32,16 +32,16 @@ public abstract class IVPracticeSceneManager : IVSceneManager
     }
 
     /// <summary>
-    /// Returns the image nearest to pos. After a parse error it logs it and returns the best index
-    /// found so far; an empty list throws at the return.
+    /// Returns the image nearest to pos. A name that does not parse is logged and skipped; an empty
+    /// list throws at the return.
     /// </summary>
     public string GetClosestImage(Vector3 pos, List<string> list)
     {
         float minimum = float.PositiveInfinity;
         int minimunIdx = 0;
-        try
+        for (int i = 0; i < list.Count; i++)
         {
-            for (int i = 0; i < list.Count; i++)
+            try
             {
                 var v = ImagePathToVector3(list[i]);
                 if (minimum > (v - pos).sqrMagnitude)
@@ -50,10 +50,10 @@ public abstract class IVPracticeSceneManager : IVSceneManager
                     minimunIdx = i;
                 }
             }
-        }
-        catch (Exception e)
-        {
-            Debug.LogException(e);
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         return list[minimunIdx];

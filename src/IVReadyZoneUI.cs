@@ -286,7 +286,8 @@ public class IVReadyZoneUI : MonoBehaviour
     private IEnumerator ActiveFalseReadyzoneUI()
     {
         yield return IVYieldInstructionCache.WaitForSeconds(2);
-        _parent.SetActive(false);
+        // A ball lost or moved meanwhile keeps the zone that its status showed.
+        if (_previousStatus >= IVBallReadyStatus.BallReady) _parent.SetActive(false);
     }
 
     private IEnumerator AnimStickCouroutine()

@@ -106,7 +106,10 @@ public class IVSessionSO : ScriptableObject
 
             }
         });
-        yield return task;
+        // A coroutine resumes a frame after yielding a task it does not wait on, so this checks
+        // each frame until the worker ends.
+        while (!task.IsCompleted)
+            yield return task;
         // One extra frame so Unity-side readers see the results written by the worker thread on a
         // normal frame step.
         yield return null;

@@ -36,9 +36,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
     {
         IVUserActivity activity = new IVUserActivity();
         activity.activity = isLogin ? "Login" : "Logout";
-        // The "hh" pattern is a 12-hour clock with no AM/PM marker, so 01:00 and 13:00 both log as
-        // "01".
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
         activity.AddMessage("ip", IVConfig.UserPublicIP);
         activity.AddMessage("server location", IVConfig.IV_GET_MAP_CDN_TEXT);
@@ -57,7 +55,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Device Connect";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         activity.AddMessage("serial number", SQGConnector.CONNECTED_DEVICE_SERIALNUMBER);
         activity.AddMessage("mmi version", SQGConnector.CONNECTED_DEVICE_MMI_VERSION);
         activity.AddMessage("lm version", SQGConnector.CONNECTED_DEVICE_LM_VERSION);
@@ -72,7 +70,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Scene Change";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         activity.AddMessage("to", IVSceneController.CurrentScene.ToString());
 
         Api.UploadUserActivity(IVUserManager.Instance.UUID, activity, null);
@@ -85,7 +83,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Image Download";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
         // Each entry is stored as a JSON string under "Image0", "Image1" and so on. An empty list
         // still uploads a record, just with no message keys.
@@ -105,7 +103,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Fail to Resister Coupon";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         activity.AddMessage("error_code", stateCode);
 
         Api.UploadUserActivity(IVUserManager.Instance.UUID, activity, null);
@@ -122,7 +120,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Credit Changed";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         activity.AddMessage("type", isDeviceCredit ? "Device" : "Charged");
         activity.AddMessage("previous", previous.ToString());
         activity.AddMessage("current", current.ToString());
@@ -141,7 +139,7 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
 
         IVUserActivity activity = new IVUserActivity();
         activity.activity = "Game End";
-        activity.at = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        activity.at = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         activity.AddMessage("downloaded addressable size", downloadAddressableSize.ToString());
         activity.AddMessage("downloaded cubemap image size", downloadCubeSize.ToString());
         activity.AddMessage("downloaded cubemap image count", downloadCubeCount.ToString());

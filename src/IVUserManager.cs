@@ -143,12 +143,11 @@ public class IVUserManager : SingletonMonoBehaviour<IVUserManager>
         {
             if (res != null)
             {
-                // Success is detected by a "20" or "30" substring in the status code text. For
-                // example, 200 and 302 pass, and so does 120. The balance is only raised locally
-                // after the server answers.
+                // Success is a status code starting with "20" or "30", for example 200 and 302;
+                // 520 fails. The balance is only raised locally after the server answers.
                 if(
-                    res.statusCode.ToString().Contains("20") ||
-                    res.statusCode.ToString().Contains("30")
+                    res.statusCode.ToString().StartsWith("20") ||
+                    res.statusCode.ToString().StartsWith("30")
                     )
                 {
                     Debug.Log("@[EarnPoint] :: EarnPoint Complete !!!! ");
@@ -204,9 +203,9 @@ public class IVUserManager : SingletonMonoBehaviour<IVUserManager>
             _playerInfo.nickname = value;
             OnValueChanged();
 
-            // This reads _user.profile, which OnValueChanged has just refilled from player info
-            // through UpdateUserProfile, but only for a signed-in non-guest user.
-            IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.Nickname, _user.profile.nickname);
+            // Player info holds the nickname for every user; only a signed-in user's profile is
+            // refilled from it.
+            IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.Nickname, _playerInfo.nickname);
         }
     }
 
@@ -350,6 +349,6 @@ public class IVUserManager : SingletonMonoBehaviour<IVUserManager>
 
     public IVPlayerInfoSO PlayerInfo {get{ return _playerInfo; }}
 
-    public string ToJson(){ return JsonConvert.SerializeObject(this); }
+    public string ToJson(){ return JsonConvert.SerializeObject(_user); }
 #endregion
 }

@@ -37,6 +37,11 @@ public class DebugPanelTests
         Assert.Equal(1, done);
         Assert.True(panel.speed.input.interactable);
         Assert.Equal(0, rect.anchoredPosition.x); // back on InitializedScene
+        // G on the range: no fairway or edge near a cup, so the ball stays (and the frame ends).
+        var ball = IVGameData.CurrentPlayer.ball.transform.position;
+        EngineHost.PressKeys(KeyCode.G);
+        EngineHost.RunFor(1);
+        Assert.Equal(ball, IVGameData.CurrentPlayer.ball.transform.position);
     }
 
     [Fact]

@@ -34,13 +34,8 @@ public class DrivingRangeTests
             Assert.Equal(IVUtil.GetFieldBallPosition(new Vector3(431.99f, 9.42f, 347f)), start);
             SQGConnector.Instance.Swing(65, 13, 3, 2000, 0);
             EngineHost.RunFrames(2);
-            // Bound spot: 7.5 from the carry toward the start-to-target line.
-            var carry = IVGameData.SimulationResult.CarryPosition;
-            var line = IVGameData.TargetPosition - start;
-            var onLine = start + line * (Vector3.Dot(carry - start, line) / line.sqrMagnitude);
-            var spot = carry + (onLine - carry).normalized * 7.5f;
             var mgr = Object.FindObjectOfType<IVDrivingRangeSceneManager>();
-            var image = mgr.GetClosestImage(spot, mgr.BoundImageList);
+            var image = mgr.GetClosestImage(BoundSpot(), mgr.BoundImageList);
             Assert.Equal(mgr.ImagePathToVector3(image), GameObject.Find("BoundCube").transform.position);
             EngineHost.RunFor(15);
             Assert.Equal(start, IVGameData.CurrentPlayer.ball.transform.position);
@@ -49,8 +44,17 @@ public class DrivingRangeTests
         finally { Leave(); }
     }
 
+    // Bound spot: 7.5 from the carry toward the start-to-target line.
+    static Vector3 BoundSpot()
+    {
+        var (start, carry) = (IVGameData.BallStartPosition, IVGameData.SimulationResult.CarryPosition);
+        var line = IVGameData.TargetPosition - start;
+        var onLine = start + line * (Vector3.Dot(carry - start, line) / line.sqrMagnitude);
+        return carry + (onLine - carry).normalized * 7.5f;
+    }
+
     [Fact]
-    public void BadImageLineIsLoggedAndBestSoFarUsed()
+    public void BadImageLineIsLoggedAndSkipped()
     {
         Enter(IVSceneEnum.DRIVINGRANGES_SCENE);
         try
@@ -60,7 +64,10 @@ public class DrivingRangeTests
             SQGConnector.Instance.Swing(65, 13, 0, 2000, 0);
             EngineHost.RunFrames(2);
             Assert.Contains(TestHost.Log, l => l.Contains("dose not fit"));
-            Assert.Equal(mgr.ImagePathToVector3(mgr.BoundImageList[0]), GameObject.Find("BoundCube").transform.position);
+            mgr.BoundImageList.RemoveAt(1);
+            var image = mgr.GetClosestImage(BoundSpot(), mgr.BoundImageList);
+            Assert.NotEqual(mgr.BoundImageList[0], image); // found past the bad line
+            Assert.Equal(mgr.ImagePathToVector3(image), GameObject.Find("BoundCube").transform.position);
             EngineHost.RunFor(15);
             Assert.Equal((1, 2), (loaded, inited));
         }

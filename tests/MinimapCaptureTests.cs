@@ -41,6 +41,17 @@ public class MinimapCaptureTests
         Assert.Equal(new byte[] { 0, 0, 16, 0, 0, 0, 16, 0 }, png.Skip(16).Take(8)); // 4096 x 4096
         Assert.Equal("(45.00, 120.00, 0.00)", GameObject.Find("UniStorm Sun").transform.eulerAngles.ToString());
         Assert.Contains(TestHost.Log, l => l.StartsWith("LowerTerrain done: Course"));
+
+        // Hole 2 alone, with a land light for each hole: hole 2's.
+        var handle = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(IVAddressableManager.Get3DBackgroundKey("Highland"));
+        EngineHost.RunFrames(1);
+        var lights = new[] { new IVGame3DBackground.LandLightSetting(), new IVGame3DBackground.LandLightSetting { EulerAngles = new Vector3(30, 90, 0) } };
+        typeof(IVGame3DBackground).GetField("_landLightSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(handle.Result.GetComponent<IVGame3DBackground>(), lights);
+        UnityEngine.AddressableAssets.Addressables.Release(handle);
+        tool.Capture(tool.GetGCInfo(0), 2, 2);
+        EngineHost.RunFor(14);
+        Assert.Equal("(30.00, 90.00, 0.00)", GameObject.Find("Land Light").transform.eulerAngles.ToString());
     }
 
     [Fact]

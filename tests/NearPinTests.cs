@@ -66,9 +66,11 @@ public class NearPinTests
         S.NP_Putting = OnOffOption.On;
         EngineHost.RunFor(1);
         var (cup, ball, club) = (IVGameData.HolecupPosition, IVGameData.BallStartPosition, IVGameData.CurrentPlayer.currentClub);
+        S.DistanceUnit = DistanceUnitOption.Meter;
         Swing(18);
         var p = IVGameData.CurrentPlayer;
         Assert.Equal((true, 1, cup), (p.isPutt, p.shotCount, IVGameData.HolecupPosition));
+        Assert.Equal(IVUtil.DistanceXZ(IVGameData.BallStartPosition, cup), mgr.TargetDistance, 3); // meters in every unit
         Assert.Equal("Putter", p.currentClub.type);
         Assert.Equal(IVGameData.ShotResult.StopPosition, IVGameData.BallStartPosition);
         IVDebugManager.Instance.SetTestMode();

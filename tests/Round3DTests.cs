@@ -9,7 +9,7 @@ using S = IVGameSettingManager;
 public class Round3DTests
 {
     // A material's property (the stand-in keeps them in a private dictionary; the game only writes them).
-    static object Prop(Transform t, string name) => ((Dictionary<string, object>)typeof(Material)
+    internal static object Prop(Transform t, string name) => ((Dictionary<string, object>)typeof(Material)
         .GetField("_values", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t.GetComponent<Renderer>().sharedMaterial))[name];
 
     static string Euler(string name) => GameObject.Find(name).transform.eulerAngles.ToString();
@@ -30,7 +30,7 @@ public class Round3DTests
         Assert.True(hole.CheckSetDone());
         var render = GameObject.Find("Highland01_onemesh_render");
         Assert.Equal(LayerMask.NameToLayer("Grid"), render.layer);
-        Assert.Null(render.GetComponent<MeshCollider>());
+        Assert.Empty(render.GetComponentsInChildren<MeshCollider>());
         var course = hole.Course.Course.transform;
         Assert.Equal(Mathf.PI / 2, (float)Prop(course.Find("hole01_fairway"), "_RotationDegrees"), 3);
         Assert.Equal(Mathf.PI / 2, (float)Prop(course.Find("hole01_greenfringe"), "_RotationDegrees_g"), 3);
@@ -68,5 +68,26 @@ public class Round3DTests
         var behind = IVGameData.HolecupPosition + (IVGameData.HolecupPosition - front).normalized * 3 + Vector3.up * 1.7f;
         Assert.True(Vector3.Distance(behind, cam.position) < 0.01f);
         Assert.Contains("Enter State:: IVGame3DReplayState", TestHost.Log);
+    }
+
+    [Fact]
+    public void HoleWithoutBackTeePlaysBackFromFront()
+    {
+        TestHost.Start("Intro", 30);
+        // Hole 1's back tee moved out of Tee: three tees there, five children on the info root.
+        var handle = UnityEngine.AddressableAssets.Addressables.LoadAssetsAsync<GameObject>("highland01",
+            go => { if (go.name.EndsWith("_info")) go.transform.Find("Tee").Find("Back").SetParent(go.transform); });
+        EngineHost.RunFrames(1);
+        UnityEngine.AddressableAssets.Addressables.Release(handle);
+        Scenes.Players[0].tee = TeeOption.Back;
+        S.GM_Course = S.GM_Front9Hole = S.GM_Back9Hole = 2;
+        IVSceneController.CheckGameMode();
+        IVSceneController.ChangeSceneTo(IVSceneEnum.GAME3D_SCENE);
+        EngineHost.RunFor(30);
+
+        var hole = Object.FindObjectOfType<IVHoleAsset3DController>();
+        Assert.True(hole.CheckSetDone());
+        Assert.Equal(IVUtil.GetFieldBallPosition(hole.FrontTee.position), IVGameData.BallStartPosition);
+        Assert.Equal(Mathf.PI / 2, (float)Prop(hole.Course.Course.transform.Find("hole01_fairway"), "_RotationDegrees"), 3);
     }
 }

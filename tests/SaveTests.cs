@@ -36,7 +36,7 @@ public class SaveTests
         IVGameSaveManager.Instance.Save(); // again, with a ball off the tee
         var ball = Scenes.Players[shooter].stopBallPos;
         float wind = IVGameData.WindSpeed;
-        string cup = IVGameData.HolecupPosition.ToString();
+        var cup = IVGameData.HolecupPosition;
         string folder = Application.persistentDataPath;
 
         TestHost.Start("Intro", 30);
@@ -55,7 +55,9 @@ public class SaveTests
         Assert.Equal("Bea", Scenes.Players[1].nickname);
         Assert.Equal(ball, Scenes.Players[shooter].stopBallPos);
         Assert.Equal(wind, IVGameData.WindSpeed);
-        Assert.Equal(cup, IVGameData.HolecupPosition.ToString());
+        Assert.Equal(cup, IVGameData.HolecupPosition);
+        var green = Object.FindObjectOfType<IVHoleAsset3DController>().Course.Course.transform.Find("hole02_green");
+        Assert.Equal((Vector4)cup, Round3DTests.Prop(green, "_HolecupPosition")); // carved where it was, every digit
         Assert.False(IVGameSaveManager.IsLoad);
         Assert.Equal(0, PlayerPrefs.GetInt("SavedGameData"));
         Assert.DoesNotContain(TestHost.Log, l => l == "Game Saved.");

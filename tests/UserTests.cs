@@ -31,6 +31,10 @@ public class UserTests
         Assert.Equal(0, users.CreditBalance);
         users.EarnPoint("test", 10);
         Assert.Equal(17, users.PointBalance);
+        Api.EarnPointStatusForTests = 520; // a server error
+        users.EarnPoint("test", 10);
+        Assert.Equal(17, users.PointBalance);
+        Assert.Equal("u-1", (string)JObject.Parse(users.ToJson())["uuid"]);
         int sent = Api.UserSettingUpdates.Count;
         users.LogOut();
         Assert.False(users.IsLogin);

@@ -78,10 +78,14 @@ namespace VELSALIO.Web
         /// otherwise it answers unpaid (402, PaymentRequired).</summary>
         internal static bool PayForTests;
 
+        /// <summary>FOR TESTS ONLY: EarnPoint answers this status code while it is set.</summary>
+        internal static int EarnPointStatusForTests;
+
         /// <summary>FOR TESTS ONLY: unpaid again, kept calls cleared.</summary>
         internal static void ResetForTests()
         {
             PayForTests = false;
+            EarnPointStatusForTests = 0;
             UseCreditCalls.Clear();
             UserSettingUpdates.Clear();
             EarnPointCalls.Clear();
@@ -106,7 +110,7 @@ namespace VELSALIO.Web
         /// <summary>200 for a user with a uuid, else 401.</summary>
         public static void EarnPoint(User user, string reason, int amount, Action<Response> callback)
         {
-            var response = AccountAnswer(user);
+            var response = EarnPointStatusForTests != 0 ? Answer(EarnPointStatusForTests, ErrorType.Server) : AccountAnswer(user);
             EarnPointCalls.Add(new EarnPointCall { user = Copy(user), reason = reason, amount = amount, statusCode = response.statusCode });
             callback?.Invoke(response);
         }
