@@ -106,8 +106,8 @@ public class IVSessionSO : ScriptableObject
 
             }
         });
-        // A coroutine resumes a frame after yielding a task it does not wait on, so this checks
-        // each frame until the worker ends.
+        // Unity waits only a frame on a yielded task, so this checks each frame until the worker
+        // ends.
         while (!task.IsCompleted)
             yield return task;
         // One extra frame so Unity-side readers see the results written by the worker thread on a
