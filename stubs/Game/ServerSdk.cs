@@ -107,7 +107,7 @@ namespace VELSALIO.Web
             callback?.Invoke(AccountAnswer(user));
         }
 
-        /// <summary>200 for a user with a uuid, else 401.</summary>
+        /// <summary>200 for a user with a uuid, else 401 (or the test's EarnPointStatusForTests).</summary>
         public static void EarnPoint(User user, string reason, int amount, Action<Response> callback)
         {
             var response = EarnPointStatusForTests != 0 ? Answer(EarnPointStatusForTests, ErrorType.Server) : AccountAnswer(user);
