@@ -1,4 +1,4 @@
-// Tests of the debug panel (issue 15): the S key's shot, GoTo and ShotCount, the unlock on the version text.
+// Tests of the debug panel: the S key's shot, GoTo and ShotCount, the unlock on the version text.
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

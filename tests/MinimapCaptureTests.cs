@@ -1,4 +1,4 @@
-// Tests of the minimap capture tools, started by scene name as a developer would (issue 17).
+// Tests of the minimap capture tools, started by scene name as a developer would.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Tests of the 18-hole round in 3D (issue 9), through the host's builders.
+// Tests of the 18-hole round in 3D, through the host's builders.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;

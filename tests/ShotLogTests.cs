@@ -1,4 +1,4 @@
-// Tests of shot-log sessions (issue 16): logs read back per session and grouped by club; error paths.
+// Tests of shot-log sessions: logs read back per session and grouped by club; error paths.
 using System.Collections;
 using System.Linq;
 using UnityEngine;

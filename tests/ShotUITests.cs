@@ -1,4 +1,4 @@
-// Tests of the shot UI (issue 14): ready zone, shot notice, aim rotation, scoreboard.
+// Tests of the shot UI: ready zone, shot notice, aim rotation, scoreboard.
 using System.Linq;
 using TMPro;
 using UnityEngine;

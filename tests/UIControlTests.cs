@@ -1,4 +1,4 @@
-// Tests of the particles and UI controls (issue 18), on the objects the host places in Main and the 3D scenes.
+// Tests of the particles and UI controls, on the objects the host places in Main and the 3D scenes.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
