@@ -337,7 +337,7 @@ public static partial class PlayScenes
             return new IVScoreBoard.ScoreboardItem
             {
                 colorImage = Make.Image(n + "Color", row.transform), playerGameObject = row, name = T("Name"),
-                scoreList = Enumerable.Range(1, 18).Select(i => T("Hole" + i)).ToList(), subtotal = new List<TMPro.TMP_Text> { T("Out"), T("In") },
+                scoreList = Enumerable.Range(1, IVPlayerInfoSO.HOLE_COUNT).Select(i => T("Hole" + i)).ToList(), subtotal = new List<TMPro.TMP_Text> { T("Out"), T("In") },
                 total = T("Total"), points = T("Points"), rankingText = T("Rank"),
             };
         }

@@ -151,7 +151,7 @@ public class IVHolecupController : MonoBehaviour
             Vector3 raycastStart = _holeBox.transform.TransformPoint(origVertices[vertCount]);
             // Starts 100 units up so the downward ray begins above the green; the upward ray
             // handles ground higher than that.
-            raycastStart.y += 100;
+            raycastStart.y += IVGlobalConstants.RayHeight;
 
             if (Physics.Raycast(new Ray(raycastStart, Vector3.down), out var hit, Mathf.Infinity, IVUtil.FilterLayer("Onemesh", "Green")))
             {
@@ -201,7 +201,7 @@ public class IVHolecupController : MonoBehaviour
                 continue;
             }
             Vector3 raycastStart = _holecupCup.transform.TransformPoint(origVertices[vertCount]);
-            raycastStart.y += 100;
+            raycastStart.y += IVGlobalConstants.RayHeight;
 
             if (Physics.Raycast(new Ray(raycastStart, Vector3.down), out var hit, Mathf.Infinity, IVUtil.FilterLayer("Onemesh", "Green")))
             {

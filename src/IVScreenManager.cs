@@ -31,7 +31,7 @@ public class IVScreenManager : SingletonMonoBehaviour<IVScreenManager>
         IVGraphicQualitySetter.ORIGINAL_RESOLUTION = new Vector2Int(Screen.width, Screen.height);
         if (IVSceneController.Is3DScene)
         {
-            if (Screen.width > 1920 || Screen.height > 1080)
+            if (Screen.width > IVGraphicQualitySetter.MAX_3D_WIDTH || Screen.height > IVGraphicQualitySetter.MAX_3D_HEIGHT)
             {
                 IVGraphicQualitySetter.SetGame3DDeviceResolution();
             }
