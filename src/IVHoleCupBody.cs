@@ -66,8 +66,8 @@ public class IVHoleCupBody : MonoBehaviour
         // bottom 0.6 and top 0.9 give 0.5.
         if (viewportMeshTop.y > 0.75f && viewportMeshBottom.y < 0.75f)
         {
-            float ratio = viewportMeshTop.y - viewportMeshBottom.y;
-            float y75 = (0.75f - viewportMeshBottom.y) / ratio;
+            float viewportHeight = viewportMeshTop.y - viewportMeshBottom.y;
+            float y75 = (0.75f - viewportMeshBottom.y) / viewportHeight;
             
             adjustedHeight *= y75;
             transform.localScale = new Vector3(width, adjustedHeight, transform.localScale.z);

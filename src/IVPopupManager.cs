@@ -15,11 +15,11 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
             // those dead entries from the top before counting.
             while (_popupStack.Count > 0)
             {
-                UnityEngine.Object temp = _popupStack.Peek() as UnityEngine.Object;
+                UnityEngine.Object top = _popupStack.Peek() as UnityEngine.Object;
                 // The object cast catches entries that are not Unity objects, which are kept as
                 // live; Unity's overloaded != is false for a destroyed object, so only destroyed
                 // ones are popped.
-                if ((object)temp == null || temp != null)
+                if ((object)top == null || top != null)
                     break;
 
                 _popupStack.Pop();
@@ -51,8 +51,8 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
 
     public static GameObject CreatePopup<T>(GameObject popupPrefab, Action<T> callback = null, IVPopupType popupType = IVPopupType.Auto)
     {
-        GameObject obj = Instantiate(popupPrefab, SingletonMonoBehaviour<IVPopupManager>.Instance.FindParentObject(popupType));
-        var popup = obj?.GetComponent<IVBasePopup<T>>();
+        GameObject popupObject = Instantiate(popupPrefab, SingletonMonoBehaviour<IVPopupManager>.Instance.FindParentObject(popupType));
+        var popup = popupObject?.GetComponent<IVBasePopup<T>>();
         // The callback is set before the null check, so a prefab without an IVBasePopup of this
         // type throws here.
         popup.SetCallback(callback);
@@ -62,9 +62,9 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
             // Show runs one frame later via ShowCoroutine, while the popup goes on the stack right
             // away.
             SingletonMonoBehaviour<IVPopupManager>.Instance.StartCoroutine(SingletonMonoBehaviour<IVPopupManager>.Instance.ShowCoroutine<T>(popup));
-            SingletonMonoBehaviour<IVPopupManager>.Instance.PushPoup(popup);
+            SingletonMonoBehaviour<IVPopupManager>.Instance.PushPopup(popup);
         }
-        return obj;
+        return popupObject;
     }
 
     public static GameObject CreatePopup<T>(string prefabPath, Action<T> callback = null, IVPopupType popupType = IVPopupType.Auto)
@@ -72,16 +72,16 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
         return CreatePopup<T>(Resources.Load<GameObject>(prefabPath), callback, popupType);
     }
 
-    public void PushPoup(IClose popup)
+    public void PushPopup(IClose popup)
     {
         _popupStack.Push(popup);
     }
 
-    public void PopPopup(IClose Popup)
+    public void PopPopup(IClose popup)
     {
         // Only the top popup is removed; closing a popup that is not on top leaves the stack
         // unchanged.
-        if (_popupStack.Count > 0 && _popupStack.Peek() == Popup)
+        if (_popupStack.Count > 0 && _popupStack.Peek() == popup)
         {
             _popupStack.Pop();
         }

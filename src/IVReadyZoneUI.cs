@@ -28,7 +28,7 @@ public class IVReadyZoneUI : MonoBehaviour
     private Color               _arrowColor;
     private float               _time;
     private float               _minAlpha;
-    private float               _maxAlpah = 1;
+    private float               _maxAlpha = 1;
     /// <summary>
     /// Cleared by a shot and set again only when a scene is initialized, so status updates after a
     /// swing are ignored until the next setup.
@@ -196,7 +196,7 @@ public class IVReadyZoneUI : MonoBehaviour
                 // Guard keeps repeated BallReady updates from stacking several animation loops.
                 if (animStickCoroutine == null)
                 {
-                    animStickCoroutine = StartCoroutine(AnimStickCouroutine());
+                    animStickCoroutine = StartCoroutine(AnimStickCoroutine());
                 }
             }
         }
@@ -240,7 +240,7 @@ public class IVReadyZoneUI : MonoBehaviour
     {
         // Fades the arrow between the two alpha bounds over _blinkDuration; swapping the bounds at
         // the end reverses the fade, giving a 1.5 s in, 1.5 s out blink.
-        _arrowColor.a = Mathf.Lerp(_minAlpha, _maxAlpah, _time / _blinkDuration);
+        _arrowColor.a = Mathf.Lerp(_minAlpha, _maxAlpha, _time / _blinkDuration);
         _arrowImage.color = _arrowColor;
 
         _time += Time.deltaTime;
@@ -248,8 +248,8 @@ public class IVReadyZoneUI : MonoBehaviour
         if(_time > _blinkDuration)
         {
             _time = 0;
-            float temp = _maxAlpah;
-            _maxAlpah = _minAlpha;
+            float temp = _maxAlpha;
+            _maxAlpha = _minAlpha;
             _minAlpha = temp;
         }
     }
@@ -260,7 +260,7 @@ public class IVReadyZoneUI : MonoBehaviour
         // the 300-unit zone. Sensor y maps to screen x, and negated sensor x to screen y; for
         // example bx = 90 gives a y of -60.
         float widthScale = by * (300 / 450f);
-        float hightScale = -bx * (300 / 450f);
+        float heightScale = -bx * (300 / 450f);
 
         if (widthScale < -150)
         {
@@ -271,16 +271,16 @@ public class IVReadyZoneUI : MonoBehaviour
             widthScale = 150;
         }
 
-        if (hightScale < -150)
+        if (heightScale < -150)
         {
-            hightScale = -150;
+            heightScale = -150;
         }
-        else if (hightScale > 150)
+        else if (heightScale > 150)
         {
-            hightScale = 150;
+            heightScale = 150;
         }
 
-        _ballIconRect.anchoredPosition = new Vector3(widthScale, hightScale, 0);
+        _ballIconRect.anchoredPosition = new Vector3(widthScale, heightScale, 0);
     }
 
     private IEnumerator ActiveFalseReadyzoneUI()
@@ -290,7 +290,7 @@ public class IVReadyZoneUI : MonoBehaviour
         if (_previousStatus >= IVBallReadyStatus.BallReady) _parent.SetActive(false);
     }
 
-    private IEnumerator AnimStickCouroutine()
+    private IEnumerator AnimStickCoroutine()
     {
         _stick.gameObject.SetActive(true);
         _stick.localEulerAngles = new Vector3(0, 0, -40);

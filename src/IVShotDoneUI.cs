@@ -132,7 +132,7 @@ public class IVShotDoneUI : MonoBehaviour
         }
     }
 
-    private IEnumerator TextAnimator(TMP_Text tMP_Text)
+    private IEnumerator TextAnimator(TMP_Text text)
     {
         float alpha = 0;
         float time = 0;
@@ -143,7 +143,7 @@ public class IVShotDoneUI : MonoBehaviour
             // Fade-in takes 32 frames no matter the frame rate. The total display time of 3
             // seconds includes that fade.
             alpha += 1 / 32.0f;
-            tMP_Text.color = new Color(1, 1, 1, alpha);
+            text.color = new Color(1, 1, 1, alpha);
             yield return null;
         }
 
@@ -153,7 +153,7 @@ public class IVShotDoneUI : MonoBehaviour
             yield return null;
         }
         
-        tMP_Text.color = new Color(1, 1, 1, 0);
+        text.color = new Color(1, 1, 1, 0);
 
         // Every animated text hides the score background when it ends, including OB and hazard
         // messages.

@@ -89,8 +89,8 @@ public class IVUserActivityManager : SingletonMonoBehaviour<IVUserActivityManage
         // still uploads a record, just with no message keys.
         for (int i = 0; i < downloadLog.Count; i++)
         {
-            string str = JsonConvert.SerializeObject(downloadLog[i]);
-            activity.AddMessage(String.Format("Image{0}", i), str);
+            string entryJson = JsonConvert.SerializeObject(downloadLog[i]);
+            activity.AddMessage(String.Format("Image{0}", i), entryJson);
         }
 
         Api.UploadUserActivity(IVUserManager.Instance.UUID, activity, null);

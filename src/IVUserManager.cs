@@ -94,19 +94,19 @@ public class IVUserManager : SingletonMonoBehaviour<IVUserManager>
 
     public void Login(string jsonData)
     {
-        // This local hides the _user field. The field is set only through UpdateUser, so the crash
-        // metadata below reads from the parsed object.
-        var _user = JsonConvert.DeserializeObject<User>(jsonData);
+        // The _user field is set only through UpdateUser, so the crash metadata below reads from
+        // the parsed object.
+        var user = JsonConvert.DeserializeObject<User>(jsonData);
 
         // The flags are set before UpdateUser, because its OnValueChanged checks them to decide
         // whether the profile is uploaded.
         IsGuest = false;
         IsLogin = true;
 
-        UpdateUser(_user);
+        UpdateUser(user);
 
-        IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.User_ID, _user.username);
-        IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.Nickname, _user.profile.nickname);
+        IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.User_ID, user.username);
+        IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.Nickname, user.profile.nickname);
     }
 
     public void LogOut()
