@@ -132,7 +132,7 @@ public class IVDebugger : MonoBehaviour
             }
         });
 
-        IVGameEvent.AddListener(IVGameEventEnum.InitializedScene, OnInitailized);
+        IVGameEvent.AddListener(IVGameEventEnum.InitializedScene, OnInitialized);
         IVGameEvent.AddListener(IVGameEventEnum.Shot, OnShot);
         IVGameEvent.AddListener(IVGameEventEnum.SwitchDataMode, OnDataMode);
         IVGameEvent.AddListener(IVGameEventEnum.SwitchGraphicMode, OnGraphicMode);
@@ -146,7 +146,7 @@ public class IVDebugger : MonoBehaviour
         spinRate.Dispose();
         spinAxis.Dispose();
         
-        IVGameEvent.RemoveListener(IVGameEventEnum.InitializedScene, OnInitailized);
+        IVGameEvent.RemoveListener(IVGameEventEnum.InitializedScene, OnInitialized);
         IVGameEvent.RemoveListener(IVGameEventEnum.Shot, OnShot);
         IVGameEvent.RemoveListener(IVGameEventEnum.SwitchDataMode, OnDataMode);
         IVGameEvent.RemoveListener(IVGameEventEnum.SwitchGraphicMode, OnGraphicMode);
@@ -322,7 +322,7 @@ public class IVDebugger : MonoBehaviour
         goToInputFieldZ.text = pos.y.ToString();
     }
 
-    private void OnInitailized()
+    private void OnInitialized()
     {
         Show();
         windSpeedInputField.text = IVGameData.WindSpeed.ToString("N1");

@@ -89,7 +89,7 @@ public class IVMinimapCapture : MonoBehaviour
     /// <summary>
     /// Compares the size cached at creation, not the live screen size.
     /// </summary>
-    bool CheckResoultion()
+    bool CheckResolution()
     {
         int x = _resolution.x;
         int y = _resolution.y;
@@ -133,7 +133,7 @@ public class IVMinimapCapture : MonoBehaviour
     /// </summary>
     public void Capture(GolfCourseInfo gcInfo, int start, int end)
     {
-        if (!CheckResoultion() ||
+        if (!CheckResolution() ||
             Capturing)
             return;
 
@@ -206,7 +206,7 @@ public class IVMinimapCapture : MonoBehaviour
 
         HandleRelease();
 
-        int check = 0;
+        int completedCount = 0;
 
         _backgroundHandle = Addressables.LoadAssetAsync<GameObject>($"{CurrentGCInfo.key.ToLower()}01_background");
         _courseHandle = new AsyncOperationHandle<IList<GameObject>>[end - start + 1];
@@ -219,11 +219,11 @@ public class IVMinimapCapture : MonoBehaviour
             _courseHandle[i] = Addressables.LoadAssetsAsync<GameObject>(key, res => { });
             // Counts completions rather than successes so the wait below ends even when a load
             // fails.
-            _courseHandle[i].Completed += res => { ++check; };
+            _courseHandle[i].Completed += res => { ++completedCount; };
         }
 
         yield return _backgroundHandle;
-        yield return new WaitUntil(() => check == _courseHandle.Length);
+        yield return new WaitUntil(() => completedCount == _courseHandle.Length);
 
         if (_backgroundHandle.Status == AsyncOperationStatus.Succeeded)
         {
@@ -434,8 +434,8 @@ public class IVMinimapCapture : MonoBehaviour
         int count = courses.childCount;
         for (int i = 0; i < count; ++i)
         {
-            var obj = courses.GetChild(i);
-            var key = obj.name.ToLower();
+            var child = courses.GetChild(i);
+            var key = child.name.ToLower();
             // hole50 is excluded from the green match, and fringe meshes go to their own list.
             if (key.Contains("_green") &&
                !key.Contains("hole50") &&
@@ -446,8 +446,8 @@ public class IVMinimapCapture : MonoBehaviour
             else if (key.Contains("_deeprough")
                      && key.Contains("hole99"))
             {
-                var mf = obj.gameObject.GetComponent<MeshFilter>();
-                courseMesh = obj.gameObject.GetOrAddComponent<MeshCollider>();
+                var mf = child.gameObject.GetComponent<MeshFilter>();
+                courseMesh = child.gameObject.GetOrAddComponent<MeshCollider>();
                 courseMesh.sharedMesh = mf.sharedMesh;
                 // Camera is placed 200 units above the course mesh centre so it stays above the
                 // terrain.
@@ -455,19 +455,19 @@ public class IVMinimapCapture : MonoBehaviour
             }
             else if (key.Contains("greenfringe"))
             {
-                var mr = obj.gameObject.GetComponent<MeshRenderer>();
+                var mr = child.gameObject.GetComponent<MeshRenderer>();
                 // Accessing material gives a per-renderer instance, so direction settings do not
                 // change the shared asset.
                 greenFringes.Add(mr.material);
             }
             else if (key.Contains("fairway"))
             {
-                var mr = obj.gameObject.GetComponent<MeshRenderer>();
+                var mr = child.gameObject.GetComponent<MeshRenderer>();
                 fairways.Add(mr.material);
             }
             else if (key.Contains("semirough"))
             {
-                var mr = obj.gameObject.GetComponent<MeshRenderer>();
+                var mr = child.gameObject.GetComponent<MeshRenderer>();
                 rough.Add(mr.material);
             }
         }
@@ -515,31 +515,31 @@ public class IVMinimapCapture : MonoBehaviour
         Vector2 leftDown = GetMeshVec(courseMesh, new Vector2(-500, 500), out float dist2);
 
 
-        Vector2 vec;
+        Vector2 center;
         float dist;
 
         if (dist1 > dist2)
         {
             dist = dist1;
-            vec = leftTop;
+            center = leftTop;
         }
         else
         {
             dist = dist2;
-            vec = leftDown;
+            center = leftDown;
         }
 
-        float x = vec.x;
-        float y = vec.y;
+        float x = center.x;
+        float y = center.y;
 
 
         // Treats dist as a square's diagonal: dist 600 gives side about 424, 424/50 rounds to 8,
         // so size is 8*50+50 = 450.
-        var surface = Mathf.RoundToInt(Mathf.Sqrt((dist * dist) / 2) / 50);
-        surface = (surface * 50) + 50;
+        var size = Mathf.RoundToInt(Mathf.Sqrt((dist * dist) / 2) / 50);
+        size = (size * 50) + 50;
 
         camTR.position = new Vector3(x, camTR.position.y, y);
-        cam.orthographicSize = surface;
+        cam.orthographicSize = size;
 
     }
     /// <summary>
@@ -553,17 +553,17 @@ public class IVMinimapCapture : MonoBehaviour
         // Bounds are read from the collider, so it is enabled first.
         greenCol.enabled = true;
 
-        var bound = greenCol.bounds.max;
-        var bound2 = greenCol.bounds.min;
+        var boundsMax = greenCol.bounds.max;
+        var boundsMin = greenCol.bounds.min;
 
-        var x = (bound.x + bound2.x) / 2f;
-        var y = (bound.z + bound2.z) / 2f;
+        var x = (boundsMax.x + boundsMin.x) / 2f;
+        var z = (boundsMax.z + boundsMin.z) / 2f;
 
 
-        var surface = 100;
+        var size = 100;
 
-        camTR.position = new Vector3(x, camTR.position.y, y);
-        cam.orthographicSize = surface;
+        camTR.position = new Vector3(x, camTR.position.y, z);
+        cam.orthographicSize = size;
     }
 
     /// <summary>
@@ -579,8 +579,8 @@ public class IVMinimapCapture : MonoBehaviour
         Vector2 a = center + offset;
         Vector2 b = center - offset;
 
-        Vector2 vec = center;
-        Vector2 vec2 = center;
+        Vector2 nearestA = center;
+        Vector2 nearestB = center;
 
 
         float min = center.x;
@@ -600,13 +600,13 @@ public class IVMinimapCapture : MonoBehaviour
                 continue;
 
             // 꼭지점에 대한 박스 좌표
-            if (Vector2.Distance(v2, a) < Vector2.Distance(vec, a))
+            if (Vector2.Distance(v2, a) < Vector2.Distance(nearestA, a))
             {
-                vec = v2;
+                nearestA = v2;
             }
-            else if (Vector2.Distance(v2, b) < Vector2.Distance(vec2, b))
+            else if (Vector2.Distance(v2, b) < Vector2.Distance(nearestB, b))
             {
-                vec2 = v2;
+                nearestB = v2;
             }
 
             // 캡쳐 중심 x 좌표
@@ -624,9 +624,9 @@ public class IVMinimapCapture : MonoBehaviour
 
         // z comes from the midpoint of the two diagonal extremes, x from the min/max x of the kept
         // vertices.
-        center = (vec + vec2) / 2;
+        center = (nearestA + nearestB) / 2;
         center.x = (max + min) / 2f;
-        dist = Vector2.Distance(vec, vec2);
+        dist = Vector2.Distance(nearestA, nearestB);
         return center;
     }
 

@@ -59,8 +59,8 @@ public class IVMinimapNPCapture : MonoBehaviour
         {
             // State is set before instantiating the prefab.
             _state = IVMinimapCapture.AssetState.ASSET_LOADED;
-            var obj = Instantiate(_assetHandle.Result);
-            obj.name = _assetHandle.Result.name;
+            var instance = Instantiate(_assetHandle.Result);
+            instance.name = _assetHandle.Result.name;
         }
         else
         {
@@ -102,7 +102,7 @@ public class IVMinimapNPCapture : MonoBehaviour
         Debug.Log("정상 종료");
     }
 
-    bool CheckResoultion()
+    bool CheckResolution()
     {
         int x = _resolution.x;
         int y = _resolution.y;
@@ -117,7 +117,7 @@ public class IVMinimapNPCapture : MonoBehaviour
 
     public void Capture()
     {
-        if (!CheckResoultion() || Capturing)
+        if (!CheckResolution() || Capturing)
             return;
 
         Capturing = true;
