@@ -146,15 +146,15 @@ public class IVGame2DInitializSceneState : IVSceneState
         int idx = 0;
         int[] dx = { 0, 1, 1, 0, -1, -1, -1, 0, 1 };
         int[] dz = { 0, 0, 1, 1, 1, 0, -1, -1, -1 };
-        Vector3 spotPosition = Vector3.zero;
+        Vector3 spotOffset = Vector3.zero;
         Vector3 imageCenterPos = Vector3.zero;
         bool nextShotUseCubemap = false;
         Vector3 nowPosition = IVGameData.CurrentPlayer.stopBallPos;
         while(true)
         {
-            spotPosition = new Vector3(dx[idx], 0, dz[idx]);
-            nextShotUseCubemap = IVSingleton<IVSpotFinder>.Instance.GetImageType(IVGameData.CurrentPlayer.stopBallPos + spotPosition, IVGameData.CurrentPlayer.newHolePos);
-            IVGameData.CurrentPlayer.nextShotURL = IVSingleton<IVSpotFinder>.Instance.FindSpot(IVGameData.CurrentPlayer.stopBallPos + spotPosition, nextShotUseCubemap, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref imageCenterPos, false);
+            spotOffset = new Vector3(dx[idx], 0, dz[idx]);
+            nextShotUseCubemap = IVSingleton<IVSpotFinder>.Instance.GetImageType(IVGameData.CurrentPlayer.stopBallPos + spotOffset, IVGameData.CurrentPlayer.newHolePos);
+            IVGameData.CurrentPlayer.nextShotURL = IVSingleton<IVSpotFinder>.Instance.FindSpot(IVGameData.CurrentPlayer.stopBallPos + spotOffset, nextShotUseCubemap, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref imageCenterPos, false);
             
             if (IVGameData.CurrentPlayer.nextShotURL != null)
                 break;
@@ -166,15 +166,15 @@ public class IVGame2DInitializSceneState : IVSceneState
         IVGameData.CurrentPlayer.nextShotUseCubemap = nextShotUseCubemap;
         IVGameData.CurrentPlayer.nextImageCenterPos = imageCenterPos;
 
-        Vector3 v = imageCenterPos;
-        IVFieldChecker.GetFieldMask(v, (float height) =>
+        Vector3 ballPos = imageCenterPos;
+        IVFieldChecker.GetFieldMask(ballPos, (float height) =>
         {
-            // The callback is applied to v only if GetFieldMask calls it before returning;
-            // otherwise v keeps the image centre's height.
-            v.y = height + IVGlobalConstants.IV_BALL_RADIUS;
+            // The callback is applied to ballPos only if GetFieldMask calls it before returning;
+            // otherwise ballPos keeps the image centre's height.
+            ballPos.y = height + IVGlobalConstants.IV_BALL_RADIUS;
         });
 
-        IVGameData.CurrentPlayer.stopBallPos = v;
+        IVGameData.CurrentPlayer.stopBallPos = ballPos;
 
         // For a putt, the hole is shifted by the same horizontal offset the ball was moved by, so
         // the ball-to-hole distance is kept. For example, moving the ball +1 in x moves the hole

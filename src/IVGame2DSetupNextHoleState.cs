@@ -48,15 +48,15 @@ public class IVGame2DSetupNextHoleState : IVGameSetupNextHoleState
     {
         Vector3 moveDir = (IVGameData.HolecupPosition - _holeAssetController.FrontTee.position).normalized;
         // The point 3 units past the cup, along the line from the front tee to the cup.
-        Vector3 moveVec = IVGameData.HolecupPosition + (moveDir * 3);
+        Vector3 dgcPosition = IVGameData.HolecupPosition + (moveDir * 3);
 
-        Vector3 v = Vector3.zero;
-        string use360ImageOrBasePath = IVSingleton<IVSpotFinder>.Instance.FindSpot(moveVec, true, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref v, false);
+        Vector3 imageCenterPos = Vector3.zero;
+        string use360ImageOrBasePath = IVSingleton<IVSpotFinder>.Instance.FindSpot(dgcPosition, true, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref imageCenterPos, false);
         // If no spot is found, the computed point is kept and the empty path is passed on as it
         // is.
         if(!string.IsNullOrEmpty(use360ImageOrBasePath))
-            moveVec = v;
+            dgcPosition = imageCenterPos;
 
-        yield return StartCoroutine(_cubemapController.SetupDGCCubemap(use360ImageOrBasePath, moveVec, false));
+        yield return StartCoroutine(_cubemapController.SetupDGCCubemap(use360ImageOrBasePath, dgcPosition, false));
     }
 }

@@ -38,8 +38,8 @@ public class IVGame3DReplayState : IVSceneState
         {
             IVGameData.CurrentPlayer.ball.transform.position = IVGameData.ShotResult.BallPostions[i];
 
-            Vector3 lookDirction = IVGameData.CurrentPlayer.ball.transform.position - _shotCam.transform.position;
-            _shotCam.transform.rotation = Quaternion.Lerp(_shotCam.transform.rotation, Quaternion.LookRotation(lookDirction), 0.16f);
+            Vector3 lookDirection = IVGameData.CurrentPlayer.ball.transform.position - _shotCam.transform.position;
+            _shotCam.transform.rotation = Quaternion.Lerp(_shotCam.transform.rotation, Quaternion.LookRotation(lookDirection), 0.16f);
 
             yield return IVYieldInstructionCache.WaitForFixedUpdate;
         }

@@ -25,7 +25,7 @@ public abstract class IVGameSceneManager : IVSceneManager
         }
 
         IVGameEvent.AddListener(IVGameEventEnum.OB, OnOB);
-        IVGameEvent.AddListener(IVGameEventEnum.Hazard, OnHazrad);
+        IVGameEvent.AddListener(IVGameEventEnum.Hazard, OnHazard);
     }
 
     protected override void OnDestroy()
@@ -33,7 +33,7 @@ public abstract class IVGameSceneManager : IVSceneManager
         base.OnDestroy();
 
         IVGameEvent.RemoveListener(IVGameEventEnum.OB, OnOB);
-        IVGameEvent.RemoveListener(IVGameEventEnum.Hazard, OnHazrad);
+        IVGameEvent.RemoveListener(IVGameEventEnum.Hazard, OnHazard);
 
         // The null-conditional handles shutdown, when the addressable manager may already be gone.
         IVAddressableManager.Instance?.ReleaseGameAsset();
@@ -54,7 +54,7 @@ public abstract class IVGameSceneManager : IVSceneManager
         base.Start();
     }
 
-    protected virtual void OnHazrad()
+    protected virtual void OnHazard()
     {
 
     }

@@ -72,11 +72,11 @@ public class IVHoleAsset3DController : IVHoleAssetController
     /// Turns the tee-to-hole direction into a rotation, in radians, for the turf stripe shaders, so
     /// mowing patterns line up with the hole.
     /// </summary>
-    public static void CourseDirectionSetting(Transform couseInfo, Material[] fairways, Material[] aprons, Material[] semiRoughs)
+    public static void CourseDirectionSetting(Transform courseInfo, Material[] fairways, Material[] aprons, Material[] semiRoughs)
     {
         // Takes the last tee child, the back tee when there is one.
-        var tee = couseInfo.Find("Tee").GetChild(couseInfo.Find("Tee").childCount - 1).position;
-        var hole = couseInfo.Find("Hole").transform.position;
+        var tee = courseInfo.Find("Tee").GetChild(courseInfo.Find("Tee").childCount - 1).position;
+        var hole = courseInfo.Find("Hole").transform.position;
         var direction = (hole - tee).normalized;
 
         // AY and AX flip the world XZ direction into the shader's pixel axes; AX is always the
@@ -160,9 +160,9 @@ public class IVHoleAsset3DController : IVHoleAssetController
         // frame even though Destroy runs later.
         if (_course != null)
         {
-            var gameObject = _course.gameObject;
-            gameObject.SetActive(false);
-            Destroy(gameObject);
+            var oldCourse = _course.gameObject;
+            oldCourse.SetActive(false);
+            Destroy(oldCourse);
             _course = null;
         }
         _course = go.GetComponent<IVGame3DCourse>();
@@ -227,18 +227,18 @@ public class IVHoleAsset3DController : IVHoleAssetController
     /// </summary>
     public static float GetDistanceGreenTo(MeshCollider greenCollider, Vector3 pos)
     {
-        Vector3[] vertexs = greenCollider.sharedMesh.vertices;
-        var dis = IVUtil.DistanceXZ(pos, vertexs[0]);
+        Vector3[] vertices = greenCollider.sharedMesh.vertices;
+        var minDistance = IVUtil.DistanceXZ(pos, vertices[0]);
 
-        foreach (var pt in vertexs)
+        foreach (var pt in vertices)
         {
-            var rayDis = IVUtil.DistanceXZ(pt, pos);
-            if (rayDis < dis)
+            var distance = IVUtil.DistanceXZ(pt, pos);
+            if (distance < minDistance)
             {
-                dis = rayDis;
+                minDistance = distance;
             }
         }
-        return dis;
+        return minDistance;
     }
 
     /// <summary>

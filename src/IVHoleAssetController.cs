@@ -23,12 +23,12 @@ public class IVHoleAssetController : MonoBehaviour
     #region MonoBehaviour
     protected virtual void Awake()
     {
-        CrateHoleAssetParent();
+        CreateHoleAssetParent();
     }
     #endregion
 
     #region Protected Methods
-    protected void CrateHoleAssetParent()
+    protected void CreateHoleAssetParent()
     {
         // Created in Awake so loaded assets have a parent before SetAssets looks them up.
         HoleAssetParent = new GameObject("HoleAssetParent").transform;
@@ -60,11 +60,11 @@ public class IVHoleAssetController : MonoBehaviour
         // Par3 tee is optional and stays null when absent.
         Par3Tee = CourseInfoParent.Find("par3Tee")?.transform;
 
-        var mapCenterPos = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_centerpoint");
-        MapcenterPoints = new Vector2[mapCenterPos.childCount];
-        for (int i = 0; i < mapCenterPos.transform.childCount; i++)
+        var mapCenterParent = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_centerpoint");
+        MapcenterPoints = new Vector2[mapCenterParent.childCount];
+        for (int i = 0; i < mapCenterParent.transform.childCount; i++)
         {
-            MapcenterPoints[i] = new Vector2(mapCenterPos.transform.GetChild(i).transform.position.x, mapCenterPos.transform.GetChild(i).transform.position.z);
+            MapcenterPoints[i] = new Vector2(mapCenterParent.transform.GetChild(i).transform.position.x, mapCenterParent.transform.GetChild(i).transform.position.z);
         }
         HazardEscape = GameObject.FindGameObjectsWithTag("Hazard_Escape");
         // The cup position is picked again each time the hole is set up, and other components read
@@ -72,16 +72,16 @@ public class IVHoleAssetController : MonoBehaviour
         IVGameData.HolecupPosition = _holecupRandomPlacer.GetRandomHolecupPosition();
     }
 
-    private Transform FindHoleStuff(Transform aHoleParent, int hnum, string course, string s)
+    private Transform FindHoleStuff(Transform aHoleParent, int holeNum, string course, string suffix)
     {
-        string aHole = hnum.ToString("00");
+        string aHole = holeNum.ToString("00");
         string aCourse = course + aHole;
-        var courseInfo =  aHoleParent.Find(aCourse + s);
-        if (null == courseInfo)
+        var holeStuff =  aHoleParent.Find(aCourse + suffix);
+        if (null == holeStuff)
         {
             return null;
         }
-        return courseInfo;
+        return holeStuff;
     }
 
     public Vector3 GetTeePosition(TeeOption tee)

@@ -43,10 +43,10 @@ public class IVNP3DSetHoleState : IVSceneState
             Material greenMaterial = null;
             foreach (var t in parentGreen.GetComponentsInChildren<Transform>())
             {
-                var name = t.gameObject.name.ToLower();
+                var childName = t.gameObject.name.ToLower();
                 // The first object whose name contains "green" but not "fringe" supplies the
                 // material.
-                if (name.Contains("green") && !name.Contains("fringe") && greenMaterial == null)
+                if (childName.Contains("green") && !childName.Contains("fringe") && greenMaterial == null)
                 {
                     greenMaterial = t.GetComponent<MeshRenderer>().sharedMaterial;
                 }
@@ -54,7 +54,7 @@ public class IVNP3DSetHoleState : IVSceneState
                 for (int i = 0; i < _sceneManager.Greens.Length; i++)
                 {
                     // A name containing "green1", "green2" or "green3" fills slot 0, 1 or 2.
-                    if (name.Contains($"green{i + 1}"))
+                    if (childName.Contains($"green{i + 1}"))
                     {
                         _sceneManager.Greens[i] = t.gameObject;
                         break;

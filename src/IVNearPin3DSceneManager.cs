@@ -257,7 +257,7 @@ public class IVNearPin3DSceneManager : IVSceneManager
         }
         else if (TargetDistance <= 100 && Random.Range(0, 2) == 0)
         {
-            Vector3 positionA = ballPos;
+            Vector3 firstBallPos = ballPos;
             dir = (holePos - StartPosition).normalized;
             ballPos = holePos + dir * TargetDistance;
             ballType = IVFieldChecker.GetFieldMask(ballPos,(height) => ballPos.y = height + IVGlobalConstants.IV_BALL_RADIUS);
@@ -267,7 +267,7 @@ public class IVNearPin3DSceneManager : IVSceneManager
             }
             else
             {
-                return positionA;
+                return firstBallPos;
             }
         }
 
@@ -285,9 +285,9 @@ public class IVNearPin3DSceneManager : IVSceneManager
             case IVFieldChecker.MaskType.MT_FAIRWAY:
             case IVFieldChecker.MaskType.MT_ROUGH:
                 greenCollider.enabled = true;
-                var d2 = IVHoleAsset3DController.GetDistanceGreenTo(greenCollider, pos);
+                var distance = IVHoleAsset3DController.GetDistanceGreenTo(greenCollider, pos);
                 greenCollider.enabled = false;
-                return d2 > 1.5f;
+                return distance > 1.5f;
         }
 
         return false;
