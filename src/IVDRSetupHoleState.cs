@@ -24,13 +24,13 @@ public class IVDRSetupHoleState : IVSceneState
             (TextAsset result) =>
             {
                 // Line endings are normalised so Windows-style files split into clean paths.
-                string[] imagePath = result.text.Replace("\r\n","\n").Split("\n");
-                for (int i = 0; i < imagePath.Length; i++)
+                string[] imagePaths = result.text.Replace("\r\n","\n").Split("\n");
+                for (int i = 0; i < imagePaths.Length; i++)
                 {
                     // A file with a single line adds nothing to the bound list.
-                    if (imagePath.Length > 1)
+                    if (imagePaths.Length > 1)
                     {
-                        _sceneManager.BoundImageList.Add(imagePath[i]);
+                        _sceneManager.BoundImageList.Add(imagePaths[i]);
                     }
                 }
             }, new IVRetryCallback(
@@ -48,12 +48,12 @@ public class IVDRSetupHoleState : IVSceneState
         if (IVGameSettingManager.GraphicQuality == IVGameSettingManager.ModelQuality.High)
         {
             yield return StartCoroutine(SingletonMonoBehaviour<IVAddressableManager>.Instance.LoadAssetAsync<GameObject>(BOAT_ASSET_KEY, false,
-                (GameObject obj) =>
+                (GameObject boatPrefab) =>
                 {
-                    GameObject go = Instantiate(obj);
-                    go.name = obj.name;
-                    go.transform.Reset();
-                    go.transform.SetParent(_map.transform);
+                    GameObject boat = Instantiate(boatPrefab);
+                    boat.name = boatPrefab.name;
+                    boat.transform.Reset();
+                    boat.transform.SetParent(_map.transform);
                 }, new IVRetryCallback(() =>
                 {
                     // A failed scenery load reloads the whole scene instead of retrying only this

@@ -79,7 +79,7 @@ public class IVLoadingSystem : MonoBehaviour
             yield return StartCoroutine(Download3DAsset());
         }
 
-        _asyncTask = IVSceneController.LoadCurrentSceneAsnyc();
+        _asyncTask = IVSceneController.LoadCurrentSceneAsync();
         _loadingProgressValue = 0.4f;
 
         // Holding activation stops progress at 0.9; Unity reports 0.9 as loaded and waiting for

@@ -54,11 +54,11 @@ public class IVParticleSystemManager : SingletonMonoBehaviour<IVParticleSystemMa
         _particleDictionary.Add(particle.name, new Stack<ParticleSystem>());
         _particlePrefabDictionary.Add(particle.name, particle);
 
-        for(int pos = 0; pos < startPoolSize; ++pos)
+        for(int i = 0; i < startPoolSize; ++i)
         {
-            var ins = Instantiate(particle, this.transform).GetComponent<ParticleSystem>();
-            _particleDictionary[particle.name].Push(ins);
-            ins.gameObject.SetActive(false);
+            var instance = Instantiate(particle, this.transform).GetComponent<ParticleSystem>();
+            _particleDictionary[particle.name].Push(instance);
+            instance.gameObject.SetActive(false);
         }
     }
 

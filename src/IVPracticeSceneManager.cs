@@ -25,9 +25,9 @@ public abstract class IVPracticeSceneManager : IVSceneManager
     protected virtual Vector3 FindBoundCameraPosition(Vector3 ballStartPosition, Vector3 ballTargetPosition, Vector3 carryPosition)
     {
         const float cameraDist = 7.5f;
-        var fairwayTohole = ballTargetPosition - ballStartPosition;
-        var fairwayToball = carryPosition - ballStartPosition;
-        var dir =(FindProjectionPointVector(ballStartPosition, fairwayToball, fairwayTohole) - carryPosition).normalized;
+        var fairwayToHole = ballTargetPosition - ballStartPosition;
+        var fairwayToBall = carryPosition - ballStartPosition;
+        var dir =(FindProjectionPointVector(ballStartPosition, fairwayToBall, fairwayToHole) - carryPosition).normalized;
         return carryPosition + dir * cameraDist;
     }
 
@@ -38,7 +38,7 @@ public abstract class IVPracticeSceneManager : IVSceneManager
     public string GetClosestImage(Vector3 pos, List<string> list)
     {
         float minimum = float.PositiveInfinity;
-        int minimunIdx = 0;
+        int minimumIdx = 0;
         for (int i = 0; i < list.Count; i++)
         {
             try
@@ -47,7 +47,7 @@ public abstract class IVPracticeSceneManager : IVSceneManager
                 if (minimum > (v - pos).sqrMagnitude)
                 {
                     minimum = (v - pos).sqrMagnitude;
-                    minimunIdx = i;
+                    minimumIdx = i;
                 }
             }
             catch (Exception e)
@@ -56,7 +56,7 @@ public abstract class IVPracticeSceneManager : IVSceneManager
             }
         }
 
-        return list[minimunIdx];
+        return list[minimumIdx];
     }
 
     protected Vector3 FindProjectionPointVector(Vector3 startPoint, Vector3 from, Vector3 onTo)

@@ -44,14 +44,14 @@ public class IVPuttingSceneManager : IVPracticeSceneManager
     {
         // In feet the distance runs from 5 in steps of 5; otherwise it runs from 2 in steps of 1.
         // Example: in feet, setting 3 gives 20 ft.
-        float unit1 = IVGameSettingManager.DistanceUnit == DistanceUnitOption.YardFeet ? 5 : 2;
-        float unit2 = IVGameSettingManager.DistanceUnit == DistanceUnitOption.YardFeet ? 5 : 1;
+        float baseDistance = IVGameSettingManager.DistanceUnit == DistanceUnitOption.YardFeet ? 5 : 2;
+        float stepDistance = IVGameSettingManager.DistanceUnit == DistanceUnitOption.YardFeet ? 5 : 1;
 
         _targetDistance = 0;
 
         if (IVGameSettingManager.PT_DistanceMode == DistanceModeOption.Fixed)
         {
-            _targetDistance = unit1 + unit2 * IVGameSettingManager.PT_DistanceFixed;
+            _targetDistance = baseDistance + stepDistance * IVGameSettingManager.PT_DistanceFixed;
         }
         else if (IVGameSettingManager.PT_DistanceMode == DistanceModeOption.Increased)
         {
@@ -64,7 +64,7 @@ public class IVPuttingSceneManager : IVPracticeSceneManager
                 _distanceStep = 0;
             }
 
-            _targetDistance = unit1 + unit2 * (min + _distanceStep++);
+            _targetDistance = baseDistance + stepDistance * (min + _distanceStep++);
         }
         else if (IVGameSettingManager.PT_DistanceMode == DistanceModeOption.Random)
         {
@@ -74,7 +74,7 @@ public class IVPuttingSceneManager : IVPracticeSceneManager
             // With equal bounds the repeat-avoiding loop below would never end, so it is skipped.
             if (min == max)
             {
-                _targetDistance = unit1 + unit2 * max;
+                _targetDistance = baseDistance + stepDistance * max;
             }
             else
             {
@@ -86,7 +86,7 @@ public class IVPuttingSceneManager : IVPracticeSceneManager
 
                 _previousRandom = value;
 
-                _targetDistance = unit1 + unit2 * value;
+                _targetDistance = baseDistance + stepDistance * value;
             }
         }
 
@@ -117,29 +117,29 @@ public class IVPuttingSceneManager : IVPracticeSceneManager
     {
         // Chooses the last threshold not above (distance - 2), floored at 0. BoundImageList needs
         // at least five entries, in the same order as these thresholds.
-        float[] bloomSequence = new float[] { 0, 3, 6, 9, 12 };
+        float[] distanceThresholds = new float[] { 0, 3, 6, 9, 12 };
 
-        var maxFairwayDistIdx = bloomSequence.Length - 1;
+        var thresholdIndex = distanceThresholds.Length - 1;
 
-        for (; maxFairwayDistIdx >= 0; maxFairwayDistIdx--)
+        for (; thresholdIndex >= 0; thresholdIndex--)
         {
-            if (Mathf.Max(_targetDistance - 2, 0) >= bloomSequence[maxFairwayDistIdx])
+            if (Mathf.Max(_targetDistance - 2, 0) >= distanceThresholds[thresholdIndex])
             {
                 break;
             }
         }
 
-        return ImagePathToVector3(BoundImageList[maxFairwayDistIdx]);
+        return ImagePathToVector3(BoundImageList[thresholdIndex]);
     }
 
 
     protected void OnShotSimulated()
     {
-        var bCmaeraPosition = FindBoundCameraPosition(IVGameData.BallStartPosition, IVGameData.TargetPosition, IVGameData.SimulationResult.CarryPosition);
-        var closestBoundPath = GetClosestImage(bCmaeraPosition, BoundImageList);
+        var boundCameraPosition = FindBoundCameraPosition(IVGameData.BallStartPosition, IVGameData.TargetPosition, IVGameData.SimulationResult.CarryPosition);
+        var closestBoundPath = GetClosestImage(boundCameraPosition, BoundImageList);
         // Re-parses the chosen image so that the camera sits exactly where that image was taken.
-        bCmaeraPosition = ImagePathToVector3(closestBoundPath);
-        StartCoroutine(_cubemapController.SetupBoundCubemap(closestBoundPath, bCmaeraPosition, true));
+        boundCameraPosition = ImagePathToVector3(closestBoundPath);
+        StartCoroutine(_cubemapController.SetupBoundCubemap(closestBoundPath, boundCameraPosition, true));
     }
 
     private void OnDistanceSettingChanged(object setting)

@@ -47,7 +47,7 @@ public class IVSceneController : SingletonMonoBehaviour<IVSceneController>
         if (Instance != null && Instance._sceneDic.TryGetValue(scene, out var targetScene))
         {
             // CurrentScene is set before loading so the loading scene can read it and load the
-            // real scene additively through LoadCurrentSceneAsnyc.
+            // real scene additively through LoadCurrentSceneAsync.
             CurrentScene = scene;
 
             switch (scene)
@@ -77,15 +77,15 @@ public class IVSceneController : SingletonMonoBehaviour<IVSceneController>
         IVCrashReporter.SetMetaData(IVCrashReporter.MetaDataKey.Scene, CurrentScene.ToString());
     }
 
-    public static AsyncOperation LoadSceneAsnyc(IVSceneEnum scene)
+    public static AsyncOperation LoadSceneAsync(IVSceneEnum scene)
     {
         // Throws KeyNotFoundException for a scene missing from the name table.
         return SceneManager.LoadSceneAsync(Instance._sceneDic[scene], LoadSceneMode.Additive);
     }
 
-    public static AsyncOperation LoadCurrentSceneAsnyc()
+    public static AsyncOperation LoadCurrentSceneAsync()
     {
-        return LoadSceneAsnyc(CurrentScene);
+        return LoadSceneAsync(CurrentScene);
     }
 
     public void Restart()
