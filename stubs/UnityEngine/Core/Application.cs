@@ -8,7 +8,7 @@ public enum RuntimePlatform { WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 
 
 public static class Application
 {
-    internal static string dataPath;
+    internal static string persistentPath;
     internal static bool quitRequested;
 
     public static int targetFrameRate { get; set; } = -1;
@@ -18,9 +18,9 @@ public static class Application
     {
         get
         {
-            dataPath ??= Path.Combine(AppContext.BaseDirectory, "PersistentData");
-            Directory.CreateDirectory(dataPath);
-            return dataPath;
+            persistentPath ??= Path.Combine(AppContext.BaseDirectory, "PersistentData");
+            Directory.CreateDirectory(persistentPath);
+            return persistentPath;
         }
     }
 

@@ -146,11 +146,11 @@ internal static class Coroutines
         {
             if (!Alive(c)) continue;
             var k = c.kind;
-            bool go = k == K.Fixed || k == K.EndOfFrame ? k == phase
+            bool resume = k == K.Fixed || k == K.EndOfFrame ? k == phase
                 : k != K.Routine && phase == K.NextFrame && c.yieldFrame < Time.frames
                   && (k == K.Seconds ? Time.timeD >= c.until
                       : k != K.Other || (c.waitOn is Task t ? ((IAsyncResult)t).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(Time.Step)) : ((IEngineWaitable)c.waitOn).EngineDone));
-            if (go) Step(c);
+            if (resume) Step(c);
         }
     }
 }

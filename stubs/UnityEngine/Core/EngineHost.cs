@@ -68,7 +68,7 @@ public static class EngineHost
     public static string PersistentDataPath
     {
         get => Application.persistentDataPath;
-        set { Application.dataPath = value; PlayerPrefs.Reload(); }
+        set { Application.persistentPath = value; PlayerPrefs.Reload(); }
     }
 
     // Input for the next frame.
