@@ -39,7 +39,7 @@ public class IVShotDoneUI : MonoBehaviour
 
     private void Start()
     {
-        _holeInNoticeDelegate += new HoleInNoticeDelegate(HoleInNoticeDelegateSetup);
+        _holeInNoticeDelegate += HoleInNoticeDelegateSetup;
 
         IVGameEvent.AddListener(IVGameEventEnum.InitializedScene, OnInitializedScene);
         IVGameEvent.AddListener(IVGameEventEnum.OB, OnOB);
@@ -52,7 +52,7 @@ public class IVShotDoneUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        _holeInNoticeDelegate -= new HoleInNoticeDelegate(HoleInNoticeDelegateSetup);
+        _holeInNoticeDelegate -= HoleInNoticeDelegateSetup;
         IVGameEvent.RemoveListener(IVGameEventEnum.InitializedScene, OnInitializedScene);
         IVGameEvent.RemoveListener(IVGameEventEnum.OB, OnOB);
         IVGameEvent.RemoveListener(IVGameEventEnum.Hazard, OnHazard);
@@ -76,7 +76,7 @@ public class IVShotDoneUI : MonoBehaviour
     {
         // Any score at or above the hole's par counts as a double par. This assumes score is
         // relative to par, so +par means twice par.
-        bool doublePar = IVGameData.CurrentPlayer.score >= SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentHolePar;
+        bool doublePar = IVGameData.CurrentPlayer.score >= IVGolfCourseManager.Instance.CurrentHolePar;
         _holeInNoticeDelegate(IVGameData.CurrentPlayer.score, false, doublePar);
     }
 

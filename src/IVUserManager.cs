@@ -64,8 +64,6 @@ public class IVUserManager : SingletonMonoBehaviour<IVUserManager>
             Api.UpdateUserSetting(
                 _user,
                 delegate (Api.Response res) {
-                    {
-                    }
                 });
         }
         else if(IsGuest)
