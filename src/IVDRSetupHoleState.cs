@@ -19,7 +19,7 @@ public class IVDRSetupHoleState : IVSceneState
         // The shot image list gets this single fixed entry before any bound images load.
         _sceneManager.ShotImageList.Add("Assets/AssetData/maps/dr/dr_4608_3072_0_436.6171_11.0335_347_m");
         
-        yield return StartCoroutine(SingletonMonoBehaviour<IVAddressableManager>.Instance.LoadAssetAsync<TextAsset>(
+        yield return StartCoroutine(IVAddressableManager.Instance.LoadAssetAsync<TextAsset>(
             "DrivingRange_ImageList", true,
             (TextAsset result) =>
             {
@@ -47,7 +47,7 @@ public class IVDRSetupHoleState : IVSceneState
         // The boat scenery is loaded only at high graphics quality.
         if (IVGameSettingManager.GraphicQuality == IVGameSettingManager.ModelQuality.High)
         {
-            yield return StartCoroutine(SingletonMonoBehaviour<IVAddressableManager>.Instance.LoadAssetAsync<GameObject>(BOAT_ASSET_KEY, false,
+            yield return StartCoroutine(IVAddressableManager.Instance.LoadAssetAsync<GameObject>(BOAT_ASSET_KEY, false,
                 (GameObject boatPrefab) =>
                 {
                     GameObject boat = Instantiate(boatPrefab);
@@ -68,6 +68,6 @@ public class IVDRSetupHoleState : IVSceneState
     protected virtual void OnDestroy()
     {
         // The instance may already be gone at teardown, hence the null-conditional call.
-        SingletonMonoBehaviour<IVAddressableManager>.Instance?.ReleaseAsset(BOAT_ASSET_KEY);
+        IVAddressableManager.Instance?.ReleaseAsset(BOAT_ASSET_KEY);
     }
 }

@@ -154,7 +154,7 @@ public class IVGame2DInitializSceneState : IVSceneState
         {
             spotOffset = new Vector3(dx[idx], 0, dz[idx]);
             nextShotUseCubemap = IVSingleton<IVSpotFinder>.Instance.GetImageType(IVGameData.CurrentPlayer.stopBallPos + spotOffset, IVGameData.CurrentPlayer.newHolePos);
-            IVGameData.CurrentPlayer.nextShotURL = IVSingleton<IVSpotFinder>.Instance.FindSpot(IVGameData.CurrentPlayer.stopBallPos + spotOffset, nextShotUseCubemap, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref imageCenterPos, false);
+            IVGameData.CurrentPlayer.nextShotURL = IVSingleton<IVSpotFinder>.Instance.FindSpot(IVGameData.CurrentPlayer.stopBallPos + spotOffset, nextShotUseCubemap, IVGolfCourseManager.Instance.CourseNum, ref imageCenterPos, false);
             
             if (IVGameData.CurrentPlayer.nextShotURL != null)
                 break;

@@ -20,13 +20,13 @@ public class IVGame2DSetupNextHoleState : IVGameSetupNextHoleState
     {
         // HoleNum 17 is the last hole (holes are zero-based), so the game ends there instead of
         // being incremented.
-        if (SingletonMonoBehaviour<IVGolfCourseManager>.Instance.HoleNum == 17)
+        if (IVGolfCourseManager.Instance.HoleNum == 17)
         {
             _stateMachine.TransitionTo(_gameEndState);
             yield break;
         }
 
-        SingletonMonoBehaviour<IVGolfCourseManager>.Instance.HoleNum++;
+        IVGolfCourseManager.Instance.HoleNum++;
 
         // The HTTP cache is trimmed to entries newer than 14 days and a total of 500 MB, once per
         // hole change.
@@ -34,8 +34,8 @@ public class IVGame2DSetupNextHoleState : IVGameSetupNextHoleState
 
         // The hole JSON must load before the assets and the DGC spot search, which rely on the new
         // hole.
-        yield return StartCoroutine(IVSingleton<IVSpotFinder>.Instance.GetHoleJson(SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum));
-        yield return StartCoroutine(SingletonMonoBehaviour<IVAddressableManager>.Instance.LoadHoleAssets(_holeAssetController.HoleAssetParent,()=>
+        yield return StartCoroutine(IVSingleton<IVSpotFinder>.Instance.GetHoleJson(IVGolfCourseManager.Instance.CourseNum));
+        yield return StartCoroutine(IVAddressableManager.Instance.LoadHoleAssets(_holeAssetController.HoleAssetParent,()=>
         {
             _holeAssetController.SetAssets();
             _playerController.OnSetHole();
@@ -51,7 +51,7 @@ public class IVGame2DSetupNextHoleState : IVGameSetupNextHoleState
         Vector3 dgcPosition = IVGameData.HolecupPosition + (moveDir * 3);
 
         Vector3 imageCenterPos = Vector3.zero;
-        string use360ImageOrBasePath = IVSingleton<IVSpotFinder>.Instance.FindSpot(dgcPosition, true, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, ref imageCenterPos, false);
+        string use360ImageOrBasePath = IVSingleton<IVSpotFinder>.Instance.FindSpot(dgcPosition, true, IVGolfCourseManager.Instance.CourseNum, ref imageCenterPos, false);
         // If no spot is found, the computed point is kept and the empty path is passed on as it
         // is.
         if(!string.IsNullOrEmpty(use360ImageOrBasePath))

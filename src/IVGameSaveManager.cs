@@ -61,7 +61,7 @@ public class IVGameSaveManager : SingletonMonoBehaviour<IVGameSaveManager>
         PlayerPrefs.SetInt("SavedGM_Course", IVGameSettingManager.GM_Course);
 
         // save holeNum
-        PlayerPrefs.SetInt("SavedHoleNum", SingletonMonoBehaviour<IVGolfCourseManager>.Instance.HoleNum);
+        PlayerPrefs.SetInt("SavedHoleNum", IVGolfCourseManager.Instance.HoleNum);
 
         // save GameData
         PlayerPrefs.SetFloat("SavedWindDirection", IVGameData.WindDirection);
@@ -72,7 +72,7 @@ public class IVGameSaveManager : SingletonMonoBehaviour<IVGameSaveManager>
         PlayerPrefs.SetString("SavedHolecupPosition", IVGameData.HolecupPosition.ToString("R"));
 
         // save userName for saving data state
-        PlayerPrefs.SetString("SaveUserName", SingletonMonoBehaviour<IVUserManager>.Instance.UserName);
+        PlayerPrefs.SetString("SaveUserName", IVUserManager.Instance.UserName);
 
         // saved flag
         PlayerPrefs.SetInt("SavedGameData", 1);
@@ -86,7 +86,7 @@ public class IVGameSaveManager : SingletonMonoBehaviour<IVGameSaveManager>
     /// </summary>
     public void LoadHoleNum()
     {
-        SingletonMonoBehaviour<IVGolfCourseManager>.Instance.HoleNum
+        IVGolfCourseManager.Instance.HoleNum
             = PlayerPrefs.GetInt("SavedHoleNum") - 1;
     }
 
@@ -152,18 +152,18 @@ public class IVGameSaveManager : SingletonMonoBehaviour<IVGameSaveManager>
 
         // For a signed-in non-guest user, the save counts only if it was made under the same user
         // name.
-        if (SingletonMonoBehaviour<IVUserManager>.Instance.IsLogin
-            && !SingletonMonoBehaviour<IVUserManager>.Instance.IsGuest 
+        if (IVUserManager.Instance.IsLogin
+            && !IVUserManager.Instance.IsGuest 
             && HasSavedData)
         {
-            HasSavedData = SingletonMonoBehaviour<IVUserManager>.Instance.UserName == PlayerPrefs.GetString("SaveUserName");
+            HasSavedData = IVUserManager.Instance.UserName == PlayerPrefs.GetString("SaveUserName");
         }
 
         if (HasSavedData)
         {
             loadedHoleNum = PlayerPrefs.GetInt("SavedHoleNum");
             int courseID = PlayerPrefs.GetInt("SavedGM_Course");
-            loadedCourse = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.GetGCInfo(courseID);
+            loadedCourse = IVGolfCourseManager.Instance.GetGCInfo(courseID);
             PreLoadPlayerInfo();
         }
     }

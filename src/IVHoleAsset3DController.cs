@@ -116,8 +116,8 @@ public class IVHoleAsset3DController : IVHoleAssetController
         // Course key is the course code plus the two-digit hole number, e.g. key "ABC" on hole 3
         // gives "ABC03".
         string courseKey = string.Format("{0}{1:00}",
-                                           SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key,
-                                           SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum);
+                                           IVGolfCourseManager.Instance.CurrentGCInfo.key,
+                                           IVGolfCourseManager.Instance.CourseNum);
         go.transform.SetParent(HoleAssetParent.transform);
         if (go.name == courseKey + "_onemesh")
         {
@@ -127,7 +127,7 @@ public class IVHoleAsset3DController : IVHoleAssetController
         {
             SetNewCourse(go);
         }
-        else if (go.name == SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key + "01" + "_Background")
+        else if (go.name == IVGolfCourseManager.Instance.CurrentGCInfo.key + "01" + "_Background")
         {
             SetNewBackground(go);
         }
@@ -175,7 +175,7 @@ public class IVHoleAsset3DController : IVHoleAssetController
             var element = _course.Course.transform.GetChild(i).gameObject;
             var elementName = element.name.ToLower();
             // Only children of the current hole are used; names are compared lowercased.
-            if (elementName.Contains($"hole{SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum:00}"))
+            if (elementName.Contains($"hole{IVGolfCourseManager.Instance.CourseNum:00}"))
             {
                 // "greenfringe" also contains "green", so it must be excluded here and handled by
                 // the next branch.
@@ -212,11 +212,11 @@ public class IVHoleAsset3DController : IVHoleAssetController
 
     private void SetLight()
     {
-        _sun.transform.eulerAngles = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.lightRotation;
+        _sun.transform.eulerAngles = IVGolfCourseManager.Instance.CurrentGCInfo.lightRotation;
         // Land light values are per hole and come from the background, so the background must
         // already be set.
-        _landLight.intensity = _background.GetLandLightSetting(SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum).Intensity;
-        _landLight.transform.eulerAngles = _background.GetLandLightSetting(SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum).EulerAngles;
+        _landLight.intensity = _background.GetLandLightSetting(IVGolfCourseManager.Instance.CourseNum).Intensity;
+        _landLight.transform.eulerAngles = _background.GetLandLightSetting(IVGolfCourseManager.Instance.CourseNum).EulerAngles;
     }
     #endregion
 

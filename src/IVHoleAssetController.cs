@@ -42,9 +42,9 @@ public class IVHoleAssetController : MonoBehaviour
     /// </summary>
     public virtual void SetAssets()
     {
-        Onemesh = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_onemesh");
+        Onemesh = FindHoleStuff(HoleAssetParent, IVGolfCourseManager.Instance.CourseNum, IVGolfCourseManager.Instance.CurrentGCInfo.key, "_onemesh");
         IVFieldChecker.SetHoleOneMesh(Onemesh.gameObject);
-        CourseInfoParent = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_info");
+        CourseInfoParent = FindHoleStuff(HoleAssetParent, IVGolfCourseManager.Instance.CourseNum, IVGolfCourseManager.Instance.CurrentGCInfo.key, "_info");
         _teePositions = CourseInfoParent.Find("Tee");
         // Tee children must be ordered Kids, Lady, Front, then an optional Back; a hole without
         // one plays the Back tee from the Front tee.
@@ -60,7 +60,7 @@ public class IVHoleAssetController : MonoBehaviour
         // Par3 tee is optional and stays null when absent.
         Par3Tee = CourseInfoParent.Find("par3Tee")?.transform;
 
-        var mapCenterParent = FindHoleStuff(HoleAssetParent, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CourseNum, SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.key, "_centerpoint");
+        var mapCenterParent = FindHoleStuff(HoleAssetParent, IVGolfCourseManager.Instance.CourseNum, IVGolfCourseManager.Instance.CurrentGCInfo.key, "_centerpoint");
         MapcenterPoints = new Vector2[mapCenterParent.childCount];
         for (int i = 0; i < mapCenterParent.transform.childCount; i++)
         {

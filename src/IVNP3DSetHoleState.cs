@@ -74,6 +74,6 @@ public class IVNP3DSetHoleState : IVSceneState
     protected void OnDestroy()
     {
         // The null-conditional guards against the manager already being gone during teardown.
-        SingletonMonoBehaviour<IVAddressableManager>.Instance?.ReleaseAsset(LOAD_ASSET_KEY);
+        IVAddressableManager.Instance?.ReleaseAsset(LOAD_ASSET_KEY);
     }
 }

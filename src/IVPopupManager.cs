@@ -51,7 +51,7 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
 
     public static GameObject CreatePopup<T>(GameObject popupPrefab, Action<T> callback = null, IVPopupType popupType = IVPopupType.Auto)
     {
-        GameObject popupObject = Instantiate(popupPrefab, SingletonMonoBehaviour<IVPopupManager>.Instance.FindParentObject(popupType));
+        GameObject popupObject = Instantiate(popupPrefab, IVPopupManager.Instance.FindParentObject(popupType));
         var popup = popupObject?.GetComponent<IVBasePopup<T>>();
         // The callback is set before the null check, so a prefab without an IVBasePopup of this
         // type throws here.
@@ -61,8 +61,8 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
         {
             // Show runs one frame later via ShowCoroutine, while the popup goes on the stack right
             // away.
-            SingletonMonoBehaviour<IVPopupManager>.Instance.StartCoroutine(SingletonMonoBehaviour<IVPopupManager>.Instance.ShowCoroutine<T>(popup));
-            SingletonMonoBehaviour<IVPopupManager>.Instance.PushPopup(popup);
+            IVPopupManager.Instance.StartCoroutine(IVPopupManager.Instance.ShowCoroutine<T>(popup));
+            IVPopupManager.Instance.PushPopup(popup);
         }
         return popupObject;
     }
@@ -170,7 +170,7 @@ public class IVPopupManager : SingletonMonoBehaviour<IVPopupManager>
 
         // Closing one frame later keeps the same back press from reaching anything the close
         // triggers, and the stack is checked again since it may have emptied meanwhile.
-        SingletonMonoBehaviour<IVHelper>.Instance.WaitFrameAct(1, () =>
+        IVHelper.Instance.WaitFrameAct(1, () =>
         {
             if(_popupStack.Count > 0)
                 _popupStack.Peek().Close();

@@ -85,7 +85,7 @@ public class IVRotateButton : MonoBehaviour
     {
         // Remote input is ignored while any popup is open, so it cannot rotate the aim behind a
         // dialog.
-        if (SingletonMonoBehaviour<IVPopupManager>.Instance.PopupCount > 0)
+        if (IVPopupManager.Instance.PopupCount > 0)
         {
             return;
         }

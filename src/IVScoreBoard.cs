@@ -38,8 +38,8 @@ public class IVScoreBoard : MonoBehaviour
     public void InitializeScoreBoard(int holeNum)
     {
         UpdateRankingTexts();
-        _courseName.text = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.GolfCourseName;
-        int[] parArray = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.GetParInfoArray();
+        _courseName.text = IVGolfCourseManager.Instance.CurrentGCInfo.GolfCourseName;
+        int[] parArray = IVGolfCourseManager.Instance.GetParInfoArray();
         int total, sub9, sub18;
         GetSubTotals(parArray, out total, out sub9, out sub18);
 
@@ -60,8 +60,8 @@ public class IVScoreBoard : MonoBehaviour
         // Replaces the serialized player list, so each index must line up with _playerList.
         _playerSO = playerSO;
         UpdateRankingTexts();
-        _courseName.text = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.CurrentGCInfo.GolfCourseName;
-        int[] parArray = SingletonMonoBehaviour<IVGolfCourseManager>.Instance.GetParInfoArray();
+        _courseName.text = IVGolfCourseManager.Instance.CurrentGCInfo.GolfCourseName;
+        int[] parArray = IVGolfCourseManager.Instance.GetParInfoArray();
         int total, sub9, sub18;
         GetSubTotals(parArray, out total, out sub9, out sub18);
 

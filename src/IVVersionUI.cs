@@ -41,7 +41,7 @@ public class IVVersionUI : MonoBehaviour
 
     private void OnEnable()
     {
-        if(SingletonMonoBehaviour<SQGConnector>.Instance.IsBLEConnected == true)
+        if(SQGConnector.Instance.IsBLEConnected == true)
         {
             OnDeviceConnected();
         }
@@ -132,7 +132,7 @@ public class IVVersionUI : MonoBehaviour
         {
             _App.color = Color.red;
 
-            SingletonMonoBehaviour<IVDebugManager>.Instance.SetTestMode();
+            IVDebugManager.Instance.SetTestMode();
         }
         else if(_debugPhase == 4)
         {
