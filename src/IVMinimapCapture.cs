@@ -530,7 +530,7 @@ public class IVMinimapCapture : MonoBehaviour
         }
 
         float x = center.x;
-        float y = center.y;
+        float z = center.y;
 
 
         // Treats dist as a square's diagonal: dist 600 gives side about 424, 424/50 rounds to 8,
@@ -538,7 +538,7 @@ public class IVMinimapCapture : MonoBehaviour
         var size = Mathf.RoundToInt(Mathf.Sqrt((dist * dist) / 2) / 50);
         size = (size * 50) + 50;
 
-        camTR.position = new Vector3(x, camTR.position.y, y);
+        camTR.position = new Vector3(x, camTR.position.y, z);
         cam.orthographicSize = size;
 
     }
